@@ -66,8 +66,8 @@ namespace Org.Melrotor.MisaTo.ACenter
             List<String> a = new List<string>();
 
             Assembly ensamblado = Assembly.GetEntryAssembly();
-            a.Add(Path.GetDirectoryName(ensamblado.Location) + "\\basedll");
-            a.Add(Path.GetDirectoryName(ensamblado.Location) + "\\extensiondll");
+            a.Add(Path.Combine(Path.GetDirectoryName(ensamblado.Location), "basedll"));
+            a.Add(Path.Combine(Path.GetDirectoryName(ensamblado.Location), "extensiondll"));
 
             return a;
         }
@@ -487,7 +487,7 @@ namespace Org.Melrotor.MisaTo.ACenter
             {
                 // If the folder does not exist, GetFiles throws and the outer catch skips all
                 // extra certificates. The stores are still passed to the plugins below.
-                dir = new DirectoryInfo(Path.GetDirectoryName(ensamblado.Location) + "\\Certs\\Extra");
+                dir = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(ensamblado.Location), "Certs", "Extra"));
                 if (dir != null)
                 {
                     Org.BouncyCastle.X509.X509CertificateParser certParser = new Org.BouncyCastle.X509.X509CertificateParser();
@@ -513,10 +513,10 @@ namespace Org.Melrotor.MisaTo.ACenter
                         {
                             fs = new FileStream(fullname, FileMode.Open, FileAccess.Read);
                             Org.BouncyCastle.Cms.CmsSignedData sdata = new Org.BouncyCastle.Cms.CmsSignedData(fs);
-                            // BouncyCastle's "Collection" store type. GetMatches(null) returns
+                            // The signed data's certificate store. EnumerateMatches(null) returns
                             // every certificate in the bundle.
-                            Org.BouncyCastle.X509.Store.IX509Store store = sdata.GetCertificates("COLLECTION");
-                            foreach (Org.BouncyCastle.X509.X509Certificate cert in store.GetMatches(null))
+                            Org.BouncyCastle.Utilities.Collections.IStore<Org.BouncyCastle.X509.X509Certificate> store = sdata.GetCertificates();
+                            foreach (Org.BouncyCastle.X509.X509Certificate cert in store.EnumerateMatches(null))
                             {
                                 globalStores.extra.Add(cert);
                             }
@@ -768,7 +768,7 @@ namespace Org.Melrotor.MisaTo.ACenter
             Assembly ensamblado = Assembly.GetEntryAssembly();
             try
 			{
-				string[] names = Directory.GetFiles(Path.GetDirectoryName(ensamblado.Location) + "\\basedll", "MisaToV1.config");
+				string[] names = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(ensamblado.Location), "basedll"), "MisaToV1.config");
 				if (names.Length > 0)
 				    return names[0];
 			}
