@@ -21,8 +21,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         }
 
         /// <summary>
-        /// external marks folders named by the registry; they only add to the log what they
-        /// load.
+        /// Each plugin loaded is logged; external marks the folders named by the registry.
         /// </summary>
         public static void LoadPlugins(List<string> dirs, MainSuite suite, bool external)
         {
@@ -57,8 +56,7 @@ namespace Org.Melrotor.MisaTo.ACenter
                                 PluginConnect.PluginInfo info = new PluginConnect.PluginInfo();
                                 info.plugin = p;
                                 plugins.Add(name, info);
-                                if (external)
-                                    LogReg.Log(DateTime.Now.ToString() + " : plugin " + name + " from " + file);
+                                LogReg.Log(DateTime.Now.ToString() + " : plugin " + name + " loaded from " + file + (external ? " (registry)" : ""));
                             }
                         }
                         catch (Exception e)

@@ -9,7 +9,7 @@ namespace GNU.Gettext
 {
     /// <summary>
     /// Finds the catalog of a culture in &lt;culture&gt;/&lt;baseName&gt;.resources.dll beside
-    /// this assembly (first the specific culture, then its neutral one) and looks texts up in it.
+    /// the program (first the specific culture, then its neutral one) and looks texts up in it.
     /// A text with no translation is returned as it is.
     /// </summary>
     public class GettextResourceManager
@@ -50,7 +50,7 @@ namespace GNU.Gettext
 
         private GettextResourceSet LoadResourceSet(string cultureName)
         {
-            string dir = Path.GetDirectoryName(typeof(GettextResourceManager).Assembly.Location);
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
             string file = Path.Combine(Path.Combine(dir, cultureName), baseName + ".resources.dll");
             if (!File.Exists(file))
                 return null;
