@@ -26,11 +26,14 @@ namespace Org.Melrotor.MisaTo.API_Firma
     /// <summary>
     /// Progress callback for each file; errorDetail applies to the ERROR status.
     /// </summary>
-    public delegate void DelegateNotifyStatus(string path, status st, string errorDetail);
+    public delegate void DelegateNotifyStatus(string path, Crypto.status st, string errorDetail);
 
-    public enum status
+    namespace Crypto
     {
-        START, PROCESSING, SIGNING, FINISHED, ERROR
+        public enum status
+        {
+            START, PROCESSING, SIGNING, FINISHED, ERROR
+        }
     }
 
 }

@@ -185,9 +185,8 @@ namespace Org.Melrotor.MisaTo.API_Firma
             String name, ext;
 
             Match mExt = regCutExt.Match(nameIn);
-            // A Match always has 3 groups for this pattern, even when it fails, so the captures
-            // are read only if the pattern matched.
-            if (mExt.Groups.Count >= 3)
+            // The captures are read only if the pattern matched.
+            if (mExt.Success)
             {
                 name = mExt.Groups[1].Captures[0].Value;
                 ext = mExt.Groups[2].Captures[0].Value;

@@ -25,7 +25,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
 
         public void Log(Exception e)
         {
-            Log(e.GetType().Name + ": " + e.Message);
+            Log(e.ToString());
         }
     }
 }

@@ -89,8 +89,8 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 {
                     // A /Perms entry with /UR means usage rights, which a new signature revision
                     // would invalidate.
-                    PdfDictionary p = (PdfDictionary)PdfReader.GetPdfObject(reader.Catalog.Get(PdfName.PERMS));
-                    if (p != null && p.Get(PdfName.UR) != null)
+                    PdfDictionary p = (PdfDictionary)PdfReader.GetPdfObject(reader.Catalog.Get(PdfName.Perms));
+                    if (p != null && p.Get(PdfName.Ur) != null)
                     {
                         sign.change_status(data.FileName, status.ERROR,
                         Lang.getString("PDF with Usage Rights cannot be modified."));
@@ -344,7 +344,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 bool mustUseSHA1 = false;
                 if (doTS)
                 {
-                    dic = new PdfSignature(PdfName.ADOBE_PPKMS, new PdfName("ETSI.RFC3161"));
+                    dic = new PdfSignature(PdfName.AdobePpkms, new PdfName("ETSI.RFC3161"));
                     dic.Put(PdfName.TYPE, new PdfName("DocTimeStamp"));
                 }
                 else
@@ -359,16 +359,16 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                     {
                         if (mustUseSHA1)
                         {
-                            dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_SHA1);
+                            dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Sha1);
                         }
                         else
                         {
-                            dic = new PdfSignature(PdfName.ADOBE_PPKMS, PdfName.ADBE_PKCS7_DETACHED);
+                            dic = new PdfSignature(PdfName.AdobePpkms, PdfName.AdbePkcs7Detached);
                         }
                     }
                     else
                     {
-                        dic = new PdfSignature(PdfName.ADOBE_PPKMS, new PdfName("ETSI.CAdES.detached"));
+                        dic = new PdfSignature(PdfName.AdobePpkms, new PdfName("ETSI.CAdES.detached"));
                     }
                 }
                 dic.Date = new iTextSharp.text.pdf.PdfDate(stap.SignDate);
@@ -378,7 +378,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 }
                 else
                 {
-                    dic.Name = PdfPKCS7.GetSubjectFields(sign.certConfig.mgr.GetCertificateBC()).GetField("CN");
+                    dic.Name = PdfPkcs7.GetSubjectFields(sign.certConfig.mgr.GetCertificateBC()).GetField("CN");
                 }
                 if (stap.Reason != null)
                     dic.Reason = stap.Reason;
@@ -389,7 +389,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 Byte[] encoded = null;
                 Byte[] final = null;
 
-                Hashtable exc = new Hashtable();
+                System.util.NullValueDictionary<PdfName, int> exc = new System.util.NullValueDictionary<PdfName, int>();
 
                 if (!doTS)
                 {
@@ -418,7 +418,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
 
                 //Se duplica, pq se genera una cadena en hexadecimal de longitud 150 cuando el certifcado
                 //ocupa 75 bytes. 
-                exc[PdfName.CONTENTS] = keySize * 2 + 2;
+                exc[PdfName.Contents] = keySize * 2 + 2;
                 // PreClose fixes the byte ranges of the document; everything after this point must
                 // fit into the reserved /Contents space, because the hashed bytes cannot change
                 // any more.
@@ -503,7 +503,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
 
                 Array.Copy(encoded, 0, final, 0, encoded.Length);
 
-                dic2.Put(PdfName.CONTENTS, new PdfString(final).SetHexWriting(true));
+                dic2.Put(PdfName.Contents, new PdfString(final).SetHexWriting(true));
 
                 stap.Close(dic2);
                 Utils.tryClose(outputStream);
@@ -879,7 +879,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             catalog.Put(new PdfName("DSS"), s.AddToBody(dss, false).IndirectReference);
             // The catalog must be marked used or the incremental update would not include the new
             // DSS reference.
-            s.MarkUsed(catalog);
+            typeof(PdfStamperImp).GetMethod("MarkUsed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new Type[] { typeof(PdfObject) }, null).Invoke(s, new object[] { catalog });
 
             stp.Close();
         }

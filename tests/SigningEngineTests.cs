@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.IO;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Org.Melrotor.MisaTo.API_Firma;
+using Org.Melrotor.MisaTo.API_Firma.Crypto;
+using Xunit;
+
+namespace Org.Melrotor.MisaTo.Tests
+{
+    public class SigningEngineTests
+    {
+        private readonly string work;
+        private readonly List<string> errors = new List<string>();
+
+        public SigningEngineTests()
+        {
+            work = Path.Combine(Path.GetTempPath(), "misato-sign-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+        }
+
+        /// <summary>
+        /// A configuration as the sign plugin makes it, writing into the work folder beside the
+        /// input, the certificate checks off unless a test turns them on.
+        /// </summary>
+        private SignConfig Config(string signer, SignatureType type = SignatureType.CmsDetached)
+        {
+            SignConfig sc = new SignConfig(true);
+            sc.genericConfig.PathCarpetaSalida = ".";
+            sc.certConfig.cancelIfCertExpired = false;
+            sc.certConfig.cancelIfCertRevoked = false;
+            sc.certConfig.mgr = TestPki.Manager(signer);
+            sc.signatureType = type;
+            sc.genericConfig.modoDeSalida.type = type == SignatureType.CmsDetached ? ModoDeSalida.SignType.PKCS7 : ModoDeSalida.SignType.PDF;
+            sc.notifyStatus = (path, st, detail) => { if (st == status.ERROR) errors.Add(detail); };
+            return sc;
+        }
+
+        internal static string MakePdf(string path, string userPassword = null)
+        {
+            using (FileStream fs = new FileStream(path, FileMode.Create))
+            {
+                Document doc = new Document(PageSize.A4);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
+                if (userPassword != null)
+                    writer.SetEncryption(System.Text.Encoding.ASCII.GetBytes(userPassword), System.Text.Encoding.ASCII.GetBytes("owner"), PdfWriter.AllowPrinting, PdfWriter.STRENGTH128BITS);
+                doc.Open();
+                doc.Add(new Paragraph("first page"));
+                doc.NewPage();
+                doc.Add(new Paragraph("second page"));
+                doc.Close();
+            }
+            return path;
+        }
+
+        private string Text(string name, string content = "hello")
+        {
+            string path = Path.Combine(work, name);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        private static void AssertCmsVerifies(string p7b, string content)
+        {
+            string output;
+            int rc = TestPki.Tool("openssl", "cms -verify -binary -inform DER -in \"" + p7b + "\" -content \"" + content + "\" -CAfile ca.crt -purpose any -out /dev/null", out output);
+            Assert.True(rc == 0, output);
+        }
+
+        [Theory]
+        [InlineData(CMSType.PKCS7)]
+        [InlineData(CMSType.CAdES_BES)]
+        public void DetachedSignatureOfAFileVerifies(CMSType cmstype)
+        {
+            string file = Text("doc.txt");
+            SignConfig sc = Config("good");
+            sc.cmstype = cmstype;
+            ResultDetailed r = new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file));
+            Assert.True(ResultDetailed.Result.OK == (ResultDetailed.Result)r, r.info);
+            string p7b = Path.Combine(work, "doc_signed.txt.p7b");
+            AssertCmsVerifies(p7b, file);
+            string output;
+            TestPki.Tool("openssl", "cms -cmsout -print -inform DER -in \"" + p7b + "\"", out output);
+            Assert.Equal(cmstype == CMSType.CAdES_BES, output.Contains("id-smime-aa-signingCertificateV2"));
+        }
+
+        [Fact]
+        public void SignedPdfValidatesAndHasTheConfiguredStamp()
+        {
+            string pdf = MakePdf(Path.Combine(work, "doc.pdf"));
+            SignConfig sc = Config("good", SignatureType.PDFSignature);
+            sc.pdfConfig.Page = PdfConfig.sigPage.Position.LAST;
+            sc.pdfConfig.Position = PdfConfig.sigPosition.RIGHT_UP;
+            sc.pdfConfig.reason = "Approval";
+            sc.pdfConfig.location = "Madrid";
+            string png = Path.Combine(work, "stamp.png");
+            new System.Drawing.Bitmap(20, 10).Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            sc.pdfConfig.imagePath = png;
+            ResultDetailed r = new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf));
+            Assert.True(ResultDetailed.Result.OK == (ResultDetailed.Result)r, r.info + string.Join(";", errors));
+
+            string signedPath = Path.Combine(work, "doc_signed.pdf");
+            string output;
+            TestPki.Tool("pdfsig", "\"" + signedPath + "\"", out output);
+            Assert.Contains("Signature is Valid", output);
+            Assert.Contains("adbe.pkcs7.detached", output);
+
+            PdfReader reader = new PdfReader(signedPath);
+            string name = reader.AcroFields.GetSignatureNames()[0];
+            PdfDictionary sig = reader.AcroFields.GetSignatureDictionary(name);
+            Assert.Equal("Approval", sig.GetAsString(PdfName.Reason).ToUnicodeString());
+            Assert.Equal("Madrid", sig.GetAsString(PdfName.Location).ToUnicodeString());
+            float[] position = reader.AcroFields.GetFieldPositions(name);
+            Assert.Equal(2, (int)position[0]);
+            Assert.True(position[1] > 300 && position[2] > 600, "right and up");
+            string streams = "";
+            bool image = false;
+            for (int i = 1; i < reader.XrefSize; i++)
+            {
+                PrStream stream = reader.GetPdfObject(i) as PrStream;
+                if (stream == null)
+                    continue;
+                image |= PdfName.Image.Equals(stream.Get(PdfName.Subtype));
+                streams += System.Text.Encoding.ASCII.GetString(PdfReader.GetStreamBytes(stream));
+            }
+            Assert.Contains("Digitally signed by: Good Signer", streams);
+            Assert.Contains("Reason: Approval", streams);
+            Assert.Contains("Location: Madrid", streams);
+            Assert.Contains("Date and Time: ", streams);
+            Assert.True(image, "stamp image");
+        }
+    }
+}
