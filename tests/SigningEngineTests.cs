@@ -43,7 +43,7 @@ namespace Org.Melrotor.MisaTo.Tests
                 Document doc = new Document(PageSize.A4);
                 PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 if (userPassword != null)
-                    writer.SetEncryption(System.Text.Encoding.ASCII.GetBytes(userPassword), System.Text.Encoding.ASCII.GetBytes("owner"), PdfWriter.AllowPrinting, PdfWriter.STRENGTH128BITS);
+                    writer.SetEncryption(System.Text.Encoding.ASCII.GetBytes(userPassword), System.Text.Encoding.ASCII.GetBytes(userPassword), PdfWriter.AllowPrinting, PdfWriter.STRENGTH128BITS);
                 doc.Open();
                 doc.Add(new Paragraph("first page"));
                 doc.NewPage();
@@ -128,6 +128,124 @@ namespace Org.Melrotor.MisaTo.Tests
             Assert.Contains("Location: Madrid", streams);
             Assert.Contains("Date and Time: ", streams);
             Assert.True(image, "stamp image");
+        }
+
+        [Theory]
+        [InlineData(PdfConfig.PAdESType.CADES, "SHA256", "ETSI.CAdES.detached")]
+        [InlineData(PdfConfig.PAdESType.PADES, "SHA1", "adbe.pkcs7.sha1")]
+        public void PdfSubfilterFollowsTheConfiguredType(PdfConfig.PAdESType type, string algorithm, string subfilter)
+        {
+            string pdf = MakePdf(Path.Combine(work, "doc.pdf"));
+            SignConfig sc = Config("good", SignatureType.PDFSignature);
+            sc.pdfConfig.Type = type;
+            sc.pdfConfig.pkcs7sha1 = true;
+            sc.signAlgorithm = algorithm;
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf)));
+            string output;
+            TestPki.Tool("pdfsig", "\"" + Path.Combine(work, "doc_signed.pdf") + "\"", out output);
+            Assert.Contains("Signature is Valid", output);
+            Assert.Contains(subfilter, output);
+        }
+
+        [Fact]
+        public void OutputNamesFollowTheMode()
+        {
+            SignConfig sc = Config("good");
+            ModoDeSalida modo = sc.genericConfig.modoDeSalida;
+            modo.initializeTrans(sc.certConfig.mgr.GetCertificate());
+            modo.initializeSign(sc.certConfig.mgr.GetCertificate());
+            string input = Path.Combine(work, "a.b.txt");
+            char sep = Path.DirectorySeparatorChar;
+            modo.modeExpression = ModoDeSalida.modeExpressionValues.SIMPLE;
+            Assert.Equal(work + sep + "a.b.txt.p7b", modo.getPathFirma(input, sc));
+            modo.modeExpression = ModoDeSalida.modeExpressionValues.DEFAULT;
+            Assert.Equal(work + sep + "a.b_signed.txt", modo.getPathSalida(input, sc));
+            Assert.Equal(work + sep + "README_signed", modo.getPathSalida(Path.Combine(work, "README"), sc));
+            modo.modeExpression = ModoDeSalida.modeExpressionValues.AUTHEN;
+            Assert.Equal(work + sep + "a.b_signed_by_Good_Signer.txt", modo.getPathSalida(input, sc));
+            modo.modeExpression = ModoDeSalida.modeExpressionValues.CUSTODY;
+            Assert.Equal(modo.dateTrans + "_" + modo.timeTrans + "_" + modo.idTrans + "\\a.b_signed_by_Good_Signer.txt",
+                modo.getPathSalida(input, sc).Substring(work.Length + 1));
+            modo.expression = "%I-%n%x";
+            Assert.Equal(work + sep + modo.idTrans + "-a.b.txt", modo.getPathSalida(input, sc));
+            modo.type = ModoDeSalida.SignType.TST;
+            sc.signatureType = SignatureType.TimeStampDetached;
+            modo.modeExpression = ModoDeSalida.modeExpressionValues.DEFAULT;
+            Assert.Equal(work + sep + "a.b_timestamped.txt.tsr", modo.getPathFirma(input, sc));
+        }
+
+        [Fact]
+        public void PasswordProtectedPdfOpensWithTheStoredOrAskedPassword()
+        {
+            string pdf = MakePdf(Path.Combine(work, "locked.pdf"), "secret");
+            SignConfig sc = Config("good", SignatureType.PDFSignature);
+            sc.pdfConfig.pass4PDF = "wrong";
+            ResultDetailed r = new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf));
+            Assert.Equal("Invalid PDF password.", r.info);
+            Assert.False(File.Exists(Path.Combine(work, "locked_signed.pdf")));
+
+            sc.pdfConfig.pass4PDF = "secret";
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf)));
+
+            sc.pdfConfig.pass4PDF = null;
+            string asked = null;
+            sc.pdfConfig.ask4PassDel = (out string pass, string filename) => { asked = filename; pass = "secret"; return true; };
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf)));
+            Assert.Equal("locked.pdf", asked);
+            Assert.Equal("secret", sc.pdfConfig.prevpass4PDF);
+            string output;
+            TestPki.Tool("pdfsig", "-upw secret \"" + Path.Combine(work, "locked_signed.pdf") + "\"", out output);
+            Assert.Contains("Signature is Valid", output);
+        }
+
+        [Theory]
+        [InlineData("DocMDP", "Certified PDF. These documents can't be modified.")]
+        [InlineData("UR3", "PDF with Usage Rights cannot be modified.")]
+        public void ProtectedPdfIsRefused(string perm, string message)
+        {
+            string plain = MakePdf(Path.Combine(work, "plain.pdf"));
+            string pdf = Path.Combine(work, "protected.pdf");
+            PdfReader reader = new PdfReader(plain);
+            using (FileStream fs = new FileStream(pdf, FileMode.Create))
+            {
+                PdfStamper stamper = new PdfStamper(reader, fs);
+                PdfDictionary transform = new PdfDictionary();
+                transform.Put(new PdfName("TransformParams"), new PdfDictionary());
+                ((PdfDictionary)transform.Get(new PdfName("TransformParams"))).Put(PdfName.P, new PdfNumber(1));
+                PdfArray reference = new PdfArray();
+                reference.Add(transform);
+                PdfDictionary sig = new PdfDictionary();
+                sig.Put(new PdfName("Reference"), reference);
+                PdfDictionary perms = new PdfDictionary();
+                perms.Put(new PdfName(perm), sig);
+                if (perm == "UR3")
+                    perms.Put(new PdfName("UR"), sig);
+                reader.Catalog.Put(new PdfName("Perms"), perms);
+                stamper.Close();
+            }
+            SignConfig sc = Config("good", SignatureType.PDFSignature);
+            ResultDetailed r = new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf));
+            Assert.Equal(message, r.info);
+            Assert.Contains(message, errors);
+        }
+
+        [Theory]
+        [InlineData("expired", "Selected cert is expired.")]
+        [InlineData("nousage", "Selected cert has not digital signature purpose.")]
+        public void CertificateProblemsCancelOnlyWhenConfigured(string signer, string message)
+        {
+            string file = Text("doc.txt");
+            SignConfig sc = Config(signer);
+            sc.certConfig.cancelIfCertExpired = signer == "expired";
+            sc.certConfig.cancelIfBadPurpose = signer == "nousage";
+            ResultDetailed r = new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file));
+            Assert.Equal(ResultDetailed.Result.FAIL, (ResultDetailed.Result)r);
+            Assert.Equal(message, r.info);
+            Assert.False(File.Exists(Path.Combine(work, "doc_signed.txt.p7b")));
+
+            sc.certConfig.cancelIfCertExpired = false;
+            sc.certConfig.cancelIfBadPurpose = false;
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file)));
         }
     }
 }
