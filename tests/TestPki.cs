@@ -31,11 +31,13 @@ namespace Org.Melrotor.MisaTo.Tests
             Start("python3", "-m http.server " + CrlPort + " --bind 127.0.0.1 --directory \"" + Dir + "\"", CrlPort);
             Start("openssl", "ocsp -index db/index.txt -port " + OcspPort + " -rsigner ocsp.crt -rkey ocsp.key -CA ca.crt -ignore_err", OcspPort);
             Start("python3", "\"" + Path.Combine(ProgramRun.Root, "stubs", "tsa", "tsa_server.py") + "\" " + TsaPort + " tsa.crt tsa.key ca.crt", TsaPort);
-            AppDomain.CurrentDomain.ProcessExit += delegate
+            EventHandler stop = delegate
             {
                 foreach (Process p in servers)
                     try { p.Kill(); } catch { }
             };
+            AppDomain.CurrentDomain.ProcessExit += stop;
+            AppDomain.CurrentDomain.DomainUnload += stop;
         }
 
         public static string TsaUrl

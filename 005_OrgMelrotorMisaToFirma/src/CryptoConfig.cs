@@ -1,7 +1,5 @@
 using Org.BouncyCastle.X509;
-using Org.Melrotor.MisaTo.MelrotorCrypto.PDF;
 using Org.Melrotor.MisaTo.MelrotorCrypto.Revocation;
-using Org.Melrotor.MisaTo.MelrotorCrypto.X509;
 
 namespace Org.Melrotor.MisaTo.Firma
 {

@@ -1,12 +1,13 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 namespace Org.Melrotor.MisaTo.Firma
 {
 	public partial class DataGridViewWithBars : DataGridView
 	{
 		/// <summary>
-		/// Keeps the vertical scroll bar shown at all times. Each handler puts it back after the
-		/// grid hides, resizes or moves it.
+		/// Shows the vertical scroll bar from the start. Each handler puts it back in place after
+		/// the grid resizes or moves it.
 		/// </summary>
 		public DataGridViewWithBars()
 		{
@@ -59,12 +60,13 @@ namespace Org.Melrotor.MisaTo.Firma
 				return;
 			}
 			DataGridViewWithBars.onresize = true;
-			base.VerticalScrollBar.Visible = true;
 			// Keeps the bar inside a 1-pixel margin. Example: a grid 200 high gets a bar 198 high
-			// starting at y = 1.
-			base.VerticalScrollBar.Top = 1;
-			base.VerticalScrollBar.Height = base.Height - 2;
-			base.VerticalScrollBar.Left = base.Width - base.VerticalScrollBar.Width;
+			// starting at y = 1. Only changed values are set, and the bar is not forced visible
+			// here: under Mono the grid hides it again on each layout and every set repaints it,
+			// so either would repaint the grid without end.
+			Rectangle bounds = new Rectangle(base.Width - base.VerticalScrollBar.Width, 1, base.VerticalScrollBar.Width, base.Height - 2);
+			if (base.VerticalScrollBar.Bounds != bounds)
+				base.VerticalScrollBar.Bounds = bounds;
 			DataGridViewWithBars.onresize = false;
 		}
 

@@ -1,5 +1,6 @@
 using Org.Melrotor.MisaTo.API_Firma;
 using Org.Melrotor.MisaTo.API_Firma.Crypto;
+using Org.Melrotor.MisaTo.MelrotorCrypto;
 using Org.Melrotor.MisaTo.MelrotorCrypto.Configuration;
 using System;
 using System.Collections.Generic;

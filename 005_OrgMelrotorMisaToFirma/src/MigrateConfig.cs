@@ -24,19 +24,19 @@ namespace Org.Melrotor.MisaTo.Firma
 			fc.checkOnStart = @default.checkOnStart;
 			sc.pdfConfig.csizeConf = @default.csizeConf;
 			// extendedSignature takes precedence over onlyReferencesSignature. If neither is set,
-			// the type is IMPLICIT.
+			// the type is CAdES_BES.
 			CMSType cmstype;
 			if (@default.extendedSignature)
 			{
-				cmstype = CMSType.EXPLICIT;
+				cmstype = CMSType.CAdES_XL;
 			}
 			else if (@default.onlyReferencesSignature)
 			{
-				cmstype = CMSType.ONLY_ATTSIG;
+				cmstype = CMSType.CAdES_C;
 			}
 			else
 			{
-				cmstype = CMSType.IMPLICIT;
+				cmstype = CMSType.CAdES_BES;
 			}
 			sc.cmstype = cmstype;
 			fc.infoCert.hCert = @default.hashCert;
@@ -44,9 +44,9 @@ namespace Org.Melrotor.MisaTo.Firma
 			sc.genericConfig.PathRegistroSalida = @default.logSignPath;
 			sc.genericConfig.enableLogFirma = !@default.noSignLog;
 			// The stored integer is cast straight to the enum. The expression is copied only for
-			// NEW_SLASH_SAVE_AS.
+			// CUSTOM.
 			sc.genericConfig.modoDeSalida.modeExpression = (ModoDeSalida.modeExpressionValues)@default.modeExpression;
-			if (sc.genericConfig.modoDeSalida.modeExpression == ModoDeSalida.modeExpressionValues.NEW_SLASH_SAVE_AS)
+			if (sc.genericConfig.modoDeSalida.modeExpression == ModoDeSalida.modeExpressionValues.CUSTOM)
 			{
 				sc.genericConfig.modoDeSalida.expression = @default.expression;
 			}

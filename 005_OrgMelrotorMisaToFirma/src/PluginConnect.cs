@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using Org.Melrotor.MisaTo.MelrotorCrypto.Graphic;
 using System.Resources;
 using System.Reflection;
 using System.Threading;
@@ -245,20 +244,20 @@ namespace Org.Melrotor.MisaTo.Firma
 
             try
             {
-                string trozo_path = Principal.mainPath + "\\img\\" + Lang.getLang().uiCulture + "\\";
+                string trozo_path = System.IO.Path.Combine(Principal.mainPath, "img", Lang.getLang().uiCulture);
 
                 System.Drawing.Bitmap firm = null;
 
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "sign.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "sign.png"));
                 mbutSign.BackgroundImage = firm;
 
                 // The focus image is reused for both the second and the third image slots,
                 // matching the built-in sets.
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "sign_foc.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "sign_foc.png"));
                 mbutSign.BackgroundImage2 = firm;
                 mbutSign.BackgroundImage3 = firm;
 
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "sign_sel.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "sign_sel.png"));
                 mbutSign.BackgroundImage4 = firm;
             }
             catch
@@ -275,18 +274,18 @@ namespace Org.Melrotor.MisaTo.Firma
 
             try
             {
-                string trozo_path = Principal.mainPath + "\\img\\" + Lang.getLang().uiCulture + "\\";
+                string trozo_path = System.IO.Path.Combine(Principal.mainPath, "img", Lang.getLang().uiCulture);
 
                 System.Drawing.Bitmap firm = null;
 
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "timestamp.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "timestamp.png"));
                 mbutTs.BackgroundImage = firm;
 
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "timestamp_foc.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "timestamp_foc.png"));
                 mbutTs.BackgroundImage2 = firm;
                 mbutTs.BackgroundImage3 = firm;
 
-                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(trozo_path + "timestamp_sel.png");
+                firm = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(System.IO.Path.Combine(trozo_path, "timestamp_sel.png"));
                 mbutTs.BackgroundImage4 = firm;
             }
             catch

@@ -1,8 +1,9 @@
 using System.Globalization;
 using System.Windows.Forms;
 using GNU.Gettext;
+using Org.Melrotor.MisaTo.MelrotorCrypto;
 
-namespace Org.Melrotor.MisaTo.MelrotorCrypto
+namespace Org.Melrotor.MisaTo
 {
     /// <summary>
     /// The interface language: its culture and the name of the culture folder (uiCulture) where

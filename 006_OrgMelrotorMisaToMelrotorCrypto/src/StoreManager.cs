@@ -144,7 +144,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
 
         /// <summary>
         /// Checks the chosen certificate for the problems in checkAllErrors. Any of cancelErrors
-        /// among them refuses it (false); the others are only told.
+        /// among them refuses it (false), and the user is told why; the others are only logged.
         /// </summary>
         public bool checkCert(ManageCert._ChainFlagsEnum cancelErrors, ManageCert._ChainFlagsEnum checkAllErrors, Form f)
         {
@@ -154,11 +154,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
             string message = ManageCert.GetChainMessage(found);
             LogReg.Log(message);
             bool refused = (found & cancelErrors) != 0;
-            if (f != null)
-            {
-                string text = refused ? Lang.getString("Certificate doesn't meet the stablished requirements") + "\n\n" + message : message;
-                MessageBox.Show(f, text, "MisaTo", MessageBoxButtons.OK, refused ? MessageBoxIcon.Error : MessageBoxIcon.Warning);
-            }
+            if (refused && f != null)
+                MessageBox.Show(f, Lang.getString("Certificate doesn't meet the stablished requirements") + "\n\n" + message, "MisaTo", MessageBoxButtons.OK, MessageBoxIcon.Error);
             return !refused;
         }
 

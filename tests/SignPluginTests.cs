@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Org.Melrotor.MisaTo.Firma;
+using Org.Melrotor.MisaTo.MelrotorCrypto;
+using Org.Melrotor.MisaTo.PluginBase.Delegates;
+using Xunit;
+
+namespace Org.Melrotor.MisaTo.Tests
+{
+    /// <summary>
+    /// The sign plugin joined as the host joins it: getInstance, initializePlugin with the main
+    /// window, setDirConfig, setGlobalStores, then beforeShow and the action button.
+    /// </summary>
+    [Collection("plugin")]
+    public class SignPluginTests
+    {
+        private readonly string work = Path.Combine(Path.GetTempPath(), "misato-plugin-" + Guid.NewGuid().ToString("N"));
+        private readonly Form host = new Form();
+        private readonly PluginBase.PluginConnect plugin;
+        private readonly List<string> logLines = new List<string>();
+
+        public SignPluginTests()
+        {
+            Directory.CreateDirectory(work);
+            PluginBase.PluginConnect.setupLog(line => logLines.Add(line));
+            plugin = Firma.PluginConnect.getInstance();
+            plugin.initializePlugin(host);
+            plugin.setProperty("setDirConfig", Path.Combine(work, "config"));
+            GlobalCertStores stores = new GlobalCertStores();
+            stores.extra.Add(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(File.ReadAllBytes(TestPki.File("ca.crt"))));
+            plugin.setProperty("setGlobalStores", stores);
+            Principal.signConfig.genericConfig.PathCarpetaSalida = Path.Combine(work, "out");
+            Principal.signConfig.genericConfig.PathRegistroSalida = Path.Combine(work, "sign.csv");
+            Principal.firmaConfiguration.onlineChecksOnCertSel = false;
+            host.Controls.Add(plugin.getMainForm(host));
+            host.Show();
+        }
+
+        private MainControl Screen()
+        {
+            return (MainControl)typeof(Firma.PluginConnect).GetField("singleForm", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        }
+
+        private void RunAction(string button, params string[] files)
+        {
+            ((Proc<string>)plugin.getProperty("beforeShow"))(button);
+            MainControl screen = Screen();
+            screen.AddFiles(files);
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen.btAction, new object[] { EventArgs.Empty });
+            PluginBase.Delegates.Func<bool> locked = (PluginBase.Delegates.Func<bool>)plugin.getProperty("isLocked");
+            DateTime end = DateTime.Now.AddSeconds(120);
+            while (locked() && DateTime.Now < end)
+                Application.DoEvents();
+            Application.DoEvents();
+        }
+
+        private List<string> States()
+        {
+            return Screen().grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).ToList();
+        }
+
+        [Fact]
+        public void SignGivesASignedPdfAndADetachedSignatureAndLogsEachFile()
+        {
+            Principal.manageCert = TestPki.Manager("good");
+            string pdf = SigningEngineTests.MakePdf(Path.Combine(work, "doc.pdf"));
+            string txt = Path.Combine(work, "notes.txt");
+            File.WriteAllText(txt, "notes");
+            string gone = Path.Combine(work, "gone.txt");
+            File.WriteAllText(gone, "x");
+            Screen().AddFiles(new string[] { gone });
+            File.Delete(gone);
+
+            RunAction("sign", pdf, txt);
+
+            List<string> states = States();
+            Assert.True(states[0].StartsWith("Error"), string.Join("\n", logLines));
+            Assert.Equal("Signature / Stamp completed", states[1]);
+            Assert.Equal("Signature / Stamp completed", states[2]);
+            Assert.True(File.Exists(Path.Combine(work, "out", "doc_signed.pdf")));
+            Assert.True(File.Exists(Path.Combine(work, "out", "notes_signed.txt.p7b")));
+            string[] log = File.ReadAllLines(Path.Combine(work, "sign.csv"));
+            Assert.Equal(3, log.Length);
+            Assert.Contains(log, l => l.Contains(";sign;" + txt + ";") && l.Contains(";OK;"));
+        }
+
+        [Fact]
+        public void TsaListAndChosenCertificateSurviveARestart()
+        {
+            TSAServerData.GrupoServidores group = Principal.firmaConfiguration.TSAServers;
+            Dictionary<string, TSAServerData> servers = group.getListaServidores(true);
+            servers.Add("Mine", new TSAServerData("Mine", "u1", "http://127.0.0.1:1/", null, null, true, true, "1.2.3"));
+            Principal.firmaConfiguration.TSAServers = new TSAServerData.GrupoServidores(servers.Values.ToList());
+            Principal.firmaConfiguration.TSAServers.setStablishedTSA(servers["Mine"]);
+            Principal.firmaConfiguration.infoCert.hCert = TestPki.Certificate("good").Thumbprint;
+            Principal.Save();
+
+            plugin.setProperty("setDirConfig", Path.Combine(work, "config"));
+
+            TSAServerData mine = Principal.firmaConfiguration.TSAServers.getStablishedTSA();
+            Assert.Equal("Mine", mine.Nombre);
+            Assert.Equal("1.2.3", mine.policy);
+            Assert.Equal(3, Principal.firmaConfiguration.TSAServers.getListaServidores(true).Count);
+            Assert.Equal(TestPki.Certificate("good").Thumbprint, Principal.firmaConfiguration.infoCert.hCert);
+        }
+    }
+}
