@@ -39,7 +39,7 @@ namespace Org.Melrotor.MisaTo.Tests
             host.Show();
         }
 
-        private MainControl Screen()
+        internal static MainControl Screen()
         {
             return (MainControl)typeof(Firma.PluginConnect).GetField("singleForm", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
         }
@@ -49,12 +49,88 @@ namespace Org.Melrotor.MisaTo.Tests
             ((Proc<string>)plugin.getProperty("beforeShow"))(button);
             MainControl screen = Screen();
             screen.AddFiles(files);
-            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen.btAction, new object[] { EventArgs.Empty });
+            Click(screen.btAction);
             PluginBase.Delegates.Func<bool> locked = (PluginBase.Delegates.Func<bool>)plugin.getProperty("isLocked");
             DateTime end = DateTime.Now.AddSeconds(120);
             while (locked() && DateTime.Now < end)
                 Application.DoEvents();
             Application.DoEvents();
+        }
+
+        /// <summary>
+        /// A click as the user's (PerformClick needs the button on screen).
+        /// </summary>
+        internal static void Click(Button button)
+        {
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+        }
+
+        private static Control Find(Control parent, string name)
+        {
+            return parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Clicks a button of the list while a timer fills and accepts the editor it opens.
+        /// </summary>
+        private static void ClickWithEditor(ListaTSA lista, string button, string name, string url)
+        {
+            Timer timer = new Timer() { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    TSAEditMode editor = f as TSAEditMode;
+                    if (editor == null)
+                        continue;
+                    timer.Stop();
+                    editor.tbName.Text = name;
+                    editor.tbURL.Text = url;
+                    Click(editor.btAccept);
+                    return;
+                }
+            };
+            timer.Start();
+            Click((Button)Find(lista, button));
+            timer.Dispose();
+        }
+
+        [Fact]
+        public void TsaListAddsEditsAndRemovesOnlyUserServers()
+        {
+            ListaTSA lista = new ListaTSA(Principal.firmaConfiguration.TSAServers);
+            lista.Show();
+            ListBox list = (ListBox)Find(lista, "lb_listaServer");
+            ClickWithEditor(lista, "button2", "Mine", "http://127.0.0.1:1/tsa");
+            Assert.Equal("http://127.0.0.1:1/tsa", lista.getConfiguredList()["Mine"].URL);
+
+            list.SelectedItem = "Mine";
+            Assert.True(Find(lista, "button1").Enabled);
+            ClickWithEditor(lista, "button1", "Mine2", "https://127.0.0.1:2/");
+            Assert.False(lista.getConfiguredList().ContainsKey("Mine"));
+            Assert.False(lista.getConfiguredList()["Mine2"].DeSistema);
+
+            string builtIn = SystemTSA.getDefaultTSAName();
+            list.SelectedItem = builtIn;
+            Assert.False(Find(lista, "button1").Enabled);
+            Assert.False(Find(lista, "button3").Enabled);
+            Click((Button)Find(lista, "button3"));
+            Assert.True(lista.getConfiguredList().ContainsKey(builtIn));
+
+            list.SelectedItem = "Mine2";
+            Click((Button)Find(lista, "button3"));
+            Assert.False(lista.getConfiguredList().ContainsKey("Mine2"));
+            lista.Close();
+        }
+
+        [Fact]
+        public void TsaEditorChecksNameUrlAndPolicy()
+        {
+            TSAEditMode editor = new TSAEditMode(new List<string>() { "Taken" });
+            Assert.Null(editor.Validate("New", "https://tsa.example/", "1.3.6.1.4.1"));
+            Assert.Equal("New TimeStamp Server can't have a repeated descriptive name.", editor.Validate("Taken", "https://tsa.example/", ""));
+            Assert.Equal("Timestamp server must have a syntax valid URL.", editor.Validate("New", "ftp://tsa.example/", ""));
+            Assert.Equal("TSA policy ID should be a valid OID string", editor.Validate("New", "http://tsa.example/", "1.2.x"));
         }
 
         private List<string> States()

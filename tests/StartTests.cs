@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Xml;
 using Org.Melrotor.MisaTo.MelrotorCrypto;
@@ -8,6 +9,7 @@ using Xunit;
 
 namespace Org.Melrotor.MisaTo.Tests
 {
+    [Collection("plugin")]
     public class StartTests
     {
         private static string Read(string globalXml, string field)
@@ -83,6 +85,47 @@ namespace Org.Melrotor.MisaTo.Tests
             Assert.Single(control.modules);
             control.resetModules();
             Assert.Empty(control.modules);
+        }
+
+        [Fact]
+        public void LogLinesReachPathLOG()
+        {
+            ProgramRun run = new ProgramRun();
+            Assert.Equal(1, run.Run("silent"));
+            string log = Path.Combine(run.Home, "logs", "misato.log");
+            XmlDocument doc = new XmlDocument();
+            doc.Load(run.GlobalXml);
+            doc.SelectSingleNode("/settings/gconfig/enabledLOG").InnerText = "True";
+            doc.SelectSingleNode("/settings/gconfig/PathLOG").InnerText = log;
+            doc.Save(run.GlobalXml);
+            Assert.Equal(1, run.Run("silent"));
+            Assert.Contains("plugin sign loaded from", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void MainWindowShowsThePluginButtonsAndSwitchesUnlessLocked()
+        {
+            ACenter.Program.plugins = new Dictionary<string, PluginBase.PluginConnect.PluginInfo>();
+            ACenter.MainSuite suite = new ACenter.MainSuite();
+            PluginBase.PluginConnect sign = Firma.PluginConnect.getInstance();
+            sign.initializePlugin(suite);
+            ACenter.Program.plugins.Add("sign", new PluginBase.PluginConnect.PluginInfo() { plugin = sign });
+            suite.setup();
+            suite.Show();
+            Assert.Equal(new[] { "sign", "timestamp" }, suite.panelButtons.Controls.Cast<System.Windows.Forms.Button>().Select(b => b.Text));
+
+            suite.startDefaultPlugin();
+            Assert.Equal("SIGN", suite.lblTitle.Text);
+            Assert.Same(sign.getMainForm(suite), suite.panelWork.Controls[0]);
+            SignPluginTests.Click((System.Windows.Forms.Button)suite.panelButtons.Controls[1]);
+            Assert.Equal("TIMESTAMP", suite.lblTitle.Text);
+
+            System.Reflection.FieldInfo running = typeof(Firma.MainControl).GetField("running", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            running.SetValue(SignPluginTests.Screen(), true);
+            SignPluginTests.Click((System.Windows.Forms.Button)suite.panelButtons.Controls[0]);
+            running.SetValue(SignPluginTests.Screen(), false);
+            Assert.Equal("TIMESTAMP", suite.lblTitle.Text);
+            suite.Close();
         }
     }
 }
