@@ -164,6 +164,25 @@ namespace Org.Melrotor.MisaTo.Tests
         }
 
         [Fact]
+        public void TimestampGivesATsrThatOpensslVerifies()
+        {
+            TSAServerData tsa = new TSAServerData("Local", "local-tsa", TestPki.TsaUrl, null, null, true, true, null);
+            List<TSAServerData> servers = Principal.firmaConfiguration.TSAServers.getListaServidores(true).Values.ToList();
+            servers.Add(tsa);
+            Principal.firmaConfiguration.TSAServers = new TSAServerData.GrupoServidores(servers);
+            Principal.firmaConfiguration.TSAServers.setStablishedTSA(tsa);
+            string txt = Path.Combine(work, "notes.txt");
+            File.WriteAllText(txt, "notes");
+
+            RunAction("timestamp", txt);
+
+            Assert.Equal("Signature / Stamp completed", States()[0]);
+            string tsr = Path.Combine(work, "out", "notes_timestamped.txt.tsr");
+            string output;
+            Assert.True(TestPki.Tool("openssl", "ts -verify -data \"" + txt + "\" -in \"" + tsr + "\" -CAfile ca.crt", out output) == 0, output);
+        }
+
+        [Fact]
         public void TsaListAndChosenCertificateSurviveARestart()
         {
             TSAServerData.GrupoServidores group = Principal.firmaConfiguration.TSAServers;

@@ -247,5 +247,71 @@ namespace Org.Melrotor.MisaTo.Tests
             sc.certConfig.cancelIfBadPurpose = false;
             Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file)));
         }
+
+        [Fact]
+        public void PdfDocumentTimestampCoversTheByteRanges()
+        {
+            string pdf = MakePdf(Path.Combine(work, "doc.pdf"));
+            SignConfig sc = Config("good", SignatureType.PDFTimeStamp);
+            sc.genericConfig.modoDeSalida.type = ModoDeSalida.SignType.TST;
+            sc.timeStampConfig.tsaURL = TestPki.TsaUrl;
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoTimestampToFile(sc, new DataToSign(pdf)));
+
+            string stamped = Path.Combine(work, "doc_timestamped.pdf");
+            PdfReader reader = new PdfReader(stamped);
+            PdfDictionary dic = reader.AcroFields.GetSignatureDictionary(reader.AcroFields.GetSignatureNames()[0]);
+            Assert.Equal("/DocTimeStamp", dic.Get(PdfName.TYPE).ToString());
+            PdfArray ranges = dic.GetAsArray(PdfName.Byterange);
+            byte[] file = File.ReadAllBytes(stamped);
+            MemoryStream covered = new MemoryStream();
+            for (int i = 0; i < ranges.Size; i += 2)
+                covered.Write(file, ranges.GetAsNumber(i).IntValue, ranges.GetAsNumber(i + 1).IntValue);
+            Org.BouncyCastle.Tsp.TimeStampToken token = new Org.BouncyCastle.Tsp.TimeStampToken(new Org.BouncyCastle.Cms.CmsSignedData(Org.BouncyCastle.Asn1.Cms.ContentInfo.GetInstance(new Org.BouncyCastle.Asn1.Asn1InputStream(dic.GetAsString(PdfName.Contents).GetOriginalBytes()).ReadObject())));
+            Assert.Equal(Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA256", covered.ToArray()), token.TimeStampInfo.GetMessageImprintDigest());
+        }
+
+        [Theory]
+        [InlineData(true, false, true)]
+        [InlineData(false, false, false)]
+        [InlineData(false, true, false)]
+        public void TimestampInsideSignaturesFollowsTheTsaAndCancelOption(bool tsaUp, bool cancelIfBad, bool expectToken)
+        {
+            string file = Text("doc.txt");
+            SignConfig sc = Config("good");
+            sc.timeStampConfig.useTS = true;
+            sc.timeStampConfig.cancelIfBadTimeStamp = cancelIfBad;
+            sc.timeStampConfig.tsaURL = tsaUp ? TestPki.TsaUrl : "http://127.0.0.1:" + TestPki.DownPort + "/";
+            ResultDetailed r = new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file));
+            string p7b = Path.Combine(work, "doc_signed.txt.p7b");
+            Assert.Equal(!cancelIfBad, File.Exists(p7b));
+            if (cancelIfBad)
+            {
+                Assert.Equal(ResultDetailed.Result.FAIL, (ResultDetailed.Result)r);
+                return;
+            }
+            AssertCmsVerifies(p7b, file);
+            Org.BouncyCastle.Cms.SignerInformation signer = null;
+            foreach (Org.BouncyCastle.Cms.SignerInformation si in new Org.BouncyCastle.Cms.CmsSignedData(File.ReadAllBytes(p7b)).GetSignerInfos().GetSigners())
+                signer = si;
+            Org.BouncyCastle.Asn1.Cms.Attribute attr = signer.UnsignedAttributes == null ? null : signer.UnsignedAttributes[Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdAASignatureTimeStampToken];
+            Assert.Equal(expectToken, attr != null);
+            if (expectToken)
+            {
+                Org.BouncyCastle.Tsp.TimeStampToken token = new Org.BouncyCastle.Tsp.TimeStampToken(new Org.BouncyCastle.Cms.CmsSignedData(attr.AttrValues[0].GetEncoded()));
+                Assert.Equal(Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA256", signer.GetSignature()), token.TimeStampInfo.GetMessageImprintDigest());
+            }
+        }
+
+        [Fact]
+        public void TimestampWithTheTsaDownGivesAnErrorAndNoFile()
+        {
+            string file = Text("doc.txt");
+            SignConfig sc = Config("good", SignatureType.TimeStampDetached);
+            sc.genericConfig.modoDeSalida.type = ModoDeSalida.SignType.TST;
+            sc.timeStampConfig.tsaURL = "http://127.0.0.1:" + TestPki.DownPort + "/";
+            Assert.Equal(ResultDetailed.Result.FAIL, (ResultDetailed.Result)new TimeStampEngine().DoSignatureToFile(sc, new DataToSign(file)));
+            Assert.Single(errors);
+            Assert.Empty(Directory.GetFiles(work, "*.tsr"));
+        }
     }
 }
