@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Org.Melrotor.MisaTo.MelrotorCrypto.Revocation;
@@ -57,24 +56,22 @@ namespace Org.Melrotor.MisaTo.Tests
 
         private static void Start(string file, string args, int port)
         {
-            ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, WorkingDirectory = Dir, RedirectStandardOutput = true, RedirectStandardError = true };
+            ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, WorkingDirectory = Dir, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             Process p = Process.Start(psi);
-            p.OutputDataReceived += delegate { };
-            p.ErrorDataReceived += delegate { };
+            StreamWriter log = new StreamWriter(Path.Combine(Dir, "server-" + port + ".log")) { AutoFlush = true };
+            p.OutputDataReceived += (s, e) => { lock (log) log.WriteLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (log) log.WriteLine(e.Data); };
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
             servers.Add(p);
+            // Ready once the port listens. It is not probed by connecting: openssl's responder
+            // spins forever on a connection closed before its request.
             for (int i = 0; i < 100; i++)
             {
-                try
-                {
-                    using (TcpClient c = new TcpClient("127.0.0.1", port))
+                foreach (System.Net.IPEndPoint listener in System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners())
+                    if (listener.Port == port)
                         return;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
+                Thread.Sleep(100);
             }
         }
 

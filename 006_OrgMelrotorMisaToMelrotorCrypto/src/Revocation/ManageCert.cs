@@ -395,6 +395,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Timeout = revocationTimeout * 1000;
+            // openssl's responder serves one connection at a time: none is kept open.
+            req.KeepAlive = false;
             if (post != null)
             {
                 req.Method = "POST";

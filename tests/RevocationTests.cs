@@ -1,0 +1,106 @@
+using System.IO;
+using iTextSharp.text.pdf;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Cms;
+using Org.Melrotor.MisaTo.API_Firma;
+using Org.Melrotor.MisaTo.API_Firma.Crypto;
+using Org.Melrotor.MisaTo.MelrotorCrypto;
+using Org.Melrotor.MisaTo.MelrotorCrypto.Revocation;
+using Xunit;
+
+namespace Org.Melrotor.MisaTo.Tests
+{
+    /// <summary>
+    /// Revocation data from the test PKI's OCSP responder and CRL server: the checks, CAdES-C
+    /// and CAdES-XL, PAdES-LTV.
+    /// </summary>
+    public class RevocationTests
+    {
+        private readonly string work = Path.Combine(Path.GetTempPath(), "misato-rev-" + System.Guid.NewGuid().ToString("N"));
+
+        public RevocationTests()
+        {
+            Directory.CreateDirectory(work);
+        }
+
+        private SignConfig Config(string signer, bool down = false)
+        {
+            SignConfig sc = new SignConfig(true);
+            sc.genericConfig.PathCarpetaSalida = work;
+            sc.certConfig.cancelIfCertRevoked = false;
+            sc.certConfig.mgr = TestPki.Manager(signer, down);
+            return sc;
+        }
+
+        private ResultDetailed SignText(SignConfig sc)
+        {
+            string file = Path.Combine(work, "doc.txt");
+            File.WriteAllText(file, "revocation");
+            return new CMSSignatureEngine().DoSignatureToFile(sc, new DataToSign(file));
+        }
+
+        [Fact]
+        public void RevokedCertificateIsCancelledOnlyWithCancelIfCertRevoked()
+        {
+            SignConfig sc = Config("revoked");
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)SignText(sc));
+            sc.certConfig.cancelIfCertRevoked = true;
+            ResultDetailed r = SignText(sc);
+            Assert.Equal(ResultDetailed.Result.FAIL, (ResultDetailed.Result)r);
+            Assert.Equal("Selected cert is revoked.", r.info);
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)SignText(Config("good")));
+        }
+
+        [Fact]
+        public void MissingRevocationDataCancelsWithCancelIfNoRevocation()
+        {
+            SignConfig sc = Config("good", true);
+            sc.certConfig.cancelIfNoRevocation = true;
+            ResultDetailed r = SignText(sc);
+            Assert.Equal(ResultDetailed.Result.FAIL, (ResultDetailed.Result)r);
+            Assert.Contains("Selected cert has not revocation source available.", r.info);
+
+            Assert.Equal(ManageCert._ChainFlagsEnum.CERT_TRUST_NO_OCSP_RESPONSE,
+                TestPki.Manager("norevocation").GetChainFlags(ManageCert._ChainFlagsEnum.ALL_ERRORS & ~ManageCert._ChainFlagsEnum.CERT_TRUST_IS_UNTRUSTED_ROOT));
+        }
+
+        [Theory]
+        [InlineData(CMSType.CAdES_C)]
+        [InlineData(CMSType.CAdES_XL)]
+        public void ExtendedSignaturesCarryTheRevocationReferencesOrValues(CMSType type)
+        {
+            SignConfig sc = Config("good");
+            sc.cmstype = type;
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)SignText(sc));
+            string output;
+            TestPki.Tool("openssl", "asn1parse -inform DER -in \"" + Path.Combine(work, "doc_signed.txt.p7b") + "\"", out output);
+            Assert.Contains(":id-smime-aa-ets-RevocationRefs", output);
+            Assert.Contains(":id-smime-aa-ets-CertificateRefs", output);
+            Assert.Equal(type == CMSType.CAdES_XL, output.Contains(":id-smime-aa-ets-certValues"));
+            Assert.Equal(type == CMSType.CAdES_XL, output.Contains(":id-smime-aa-ets-revocationValues"));
+        }
+
+        [Fact]
+        public void PadesLtvAddsTheDssWithTheSignaturesVri()
+        {
+            string pdf = SigningEngineTests.MakePdf(Path.Combine(work, "doc.pdf"));
+            SignConfig sc = Config("good");
+            sc.signatureType = SignatureType.PDFSignature;
+            sc.genericConfig.modoDeSalida.type = ModoDeSalida.SignType.PDF;
+            sc.pdfConfig.Type = PdfConfig.PAdESType.LTV;
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf)));
+
+            string signed = Path.Combine(work, "doc_signed.pdf");
+            PdfReader reader = new PdfReader(signed);
+            PdfDictionary dss = reader.Catalog.GetAsDict(new PdfName("DSS"));
+            Assert.True(dss.GetAsArray(new PdfName("OCSPs")).Size > 0);
+            PdfString contents = reader.AcroFields.GetSignatureDictionary(reader.AcroFields.GetSignatureNames()[0]).GetAsString(PdfName.Contents);
+            string key = Utils.ToHex(Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA1", contents.GetOriginalBytes()));
+            Assert.NotNull(dss.GetAsDict(new PdfName("VRI")).GetAsDict(new PdfName(key)));
+            Assert.True(reader.AcroFields.SignatureCoversWholeDocument(reader.AcroFields.GetSignatureNames()[0]) == false);
+            string output;
+            TestPki.Tool("pdfsig", "\"" + signed + "\"", out output);
+            Assert.Contains("Signature is Valid", output);
+        }
+    }
+}
