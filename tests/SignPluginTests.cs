@@ -37,6 +37,8 @@ namespace Org.Melrotor.MisaTo.Tests
             Principal.firmaConfiguration.onlineChecksOnCertSel = false;
             host.Controls.Add(plugin.getMainForm(host));
             host.Show();
+            // The plugin's screen is one for the process: each test starts with an empty list.
+            ((System.Collections.ArrayList)typeof(MainControl).GetField("files", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Screen())).Clear();
         }
 
         internal static MainControl Screen()
