@@ -78,6 +78,12 @@ namespace Org.Melrotor.MisaTo.Tests
             Assert.Contains(":id-smime-aa-ets-CertificateRefs", output);
             Assert.Equal(type == CMSType.CAdES_XL, output.Contains(":id-smime-aa-ets-certValues"));
             Assert.Equal(type == CMSType.CAdES_XL, output.Contains(":id-smime-aa-ets-revocationValues"));
+
+            // The values inside are what a verifier reads back for the chain.
+            ManageCert reader = TestPki.Manager("good");
+            foreach (SignerInformation si in new CmsSignedData(File.ReadAllBytes(Path.Combine(work, "doc_signed.txt.p7b"))).GetSignerInfos().GetSigners())
+                Assert.Equal(type == CMSType.CAdES_XL, reader.GetRevocation4Signer(si));
+            Assert.Equal(type == CMSType.CAdES_XL, reader.hasValidRevocationInfo());
         }
 
         [Fact]

@@ -6,7 +6,10 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Esf;
+using Org.BouncyCastle.Asn1.Ocsp;
 using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Ocsp;
 using Org.BouncyCastle.Security;
@@ -325,12 +328,78 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
                     continue;
                 }
                 ci.revocation.Add(info);
-                if (info.state == RevocationInfo._status.UNKNOWN)
-                    revocationFlags |= _ChainFlagsEnum.CERT_TRUST_REVOCATION_STATUS_UNKNOWN;
-                else if (info.state == RevocationInfo._status.REVOKED && (!info.revocationDate.HasValue || info.revocationDate.Value <= time))
-                    revocationFlags |= _ChainFlagsEnum.CERT_TRUST_IS_REVOKED;
+                revocationFlags |= StateFlags(info, time);
             }
             revocationDone = true;
+        }
+
+        private static _ChainFlagsEnum StateFlags(RevocationInfo info, DateTime time)
+        {
+            if (info.state == RevocationInfo._status.UNKNOWN)
+                return _ChainFlagsEnum.CERT_TRUST_REVOCATION_STATUS_UNKNOWN;
+            if (info.state == RevocationInfo._status.REVOKED && (!info.revocationDate.HasValue || info.revocationDate.Value <= time))
+                return _ChainFlagsEnum.CERT_TRUST_IS_REVOKED;
+            return 0;
+        }
+
+        /// <summary>
+        /// Takes the revocation values a signature carries (CAdES-XL) for the certificates of the
+        /// chain. True when it carries any; hasValidRevocationInfo tells whether they cover the
+        /// chain.
+        /// </summary>
+        public bool GetRevocation4Signer(SignerInformation signer)
+        {
+            EnsureChain();
+            Org.BouncyCastle.Asn1.Cms.Attribute attr = signer.UnsignedAttributes == null ? null
+                : signer.UnsignedAttributes[Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdAAEtsRevocationValues];
+            if (attr == null)
+                return false;
+            RevocationValues values = RevocationValues.GetInstance(attr.AttrValues[0]);
+            DateTime time = timeReference ?? DateTime.Now;
+            revocationFlags = 0;
+            for (int i = 0; i + 1 < chain.Count; i++)
+            {
+                CertificateInfo ci = chain[i];
+                X509Certificate issuer = chain[i + 1].certificate;
+                ci.revocation.Clear();
+                foreach (BasicOcspResponse b in values.GetOcspVals())
+                {
+                    BasicOcspResp basic = new BasicOcspResp(b);
+                    CertificateID id = new CertificateID(CertificateID.HashSha1, issuer, ci.certificate.SerialNumber);
+                    foreach (SingleResp single in basic.Responses)
+                    {
+                        if (!single.GetCertID().Equals(id) || !VerifyOcsp(basic, issuer))
+                            continue;
+                        OCSPRevocationInfo info = new OCSPRevocationInfo();
+                        info.data = new OcspResp(new OcspResponse(new OcspResponseStatus(OcspResponseStatus.Successful),
+                            new ResponseBytes(Org.BouncyCastle.Asn1.Ocsp.OcspObjectIdentifiers.PkixOcspBasic, new DerOctetString(b.GetEncoded()))));
+                        object status = single.GetCertStatus();
+                        info.state = status == null ? RevocationInfo._status.GOOD : status is RevokedStatus ? RevocationInfo._status.REVOKED : RevocationInfo._status.UNKNOWN;
+                        if (status is RevokedStatus)
+                            info.revocationDate = ((RevokedStatus)status).RevocationTime.ToLocalTime();
+                        ci.revocation.Add(info);
+                    }
+                }
+                foreach (CertificateList cl in values.GetCrlVals())
+                {
+                    X509Crl crl = new X509Crl(cl);
+                    if (!crl.IssuerDN.Equivalent(issuer.SubjectDN))
+                        continue;
+                    CRLRevocationInfo info = new CRLRevocationInfo();
+                    info.data = crl;
+                    X509CrlEntry entry = crl.GetRevokedCertificate(ci.certificate.SerialNumber);
+                    info.state = entry == null ? RevocationInfo._status.GOOD : RevocationInfo._status.REVOKED;
+                    if (entry != null)
+                        info.revocationDate = entry.RevocationDate.ToLocalTime();
+                    ci.revocation.Add(info);
+                }
+                if (ci.revocation.Count == 0)
+                    revocationFlags |= _ChainFlagsEnum.CERT_TRUST_NO_OCSP_RESPONSE;
+                foreach (RevocationInfo info in ci.revocation)
+                    revocationFlags |= StateFlags(info, time);
+            }
+            revocationDone = true;
+            return true;
         }
 
         /// <summary>
