@@ -46,7 +46,7 @@ namespace Org.Melrotor.MisaTo.Firma
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.Dock = DockStyle.Bottom;
-            buttons.Height = 44;
+            buttons.AutoSize = true;
             buttons.Controls.AddRange(new Control[] { btAdd, btRemove, btClear, btOutput, btAction });
 
             lbCert.Dock = DockStyle.Top;
