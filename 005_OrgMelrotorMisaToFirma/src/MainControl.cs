@@ -28,6 +28,7 @@ namespace Org.Melrotor.MisaTo.Firma
         private bool running;
         private bool timestampMode;
         private bool checkedOnStart;
+        private PKCS11_proxy.PKCS11Control pinControl;
 
         public MainControl(Form reference)
         {
@@ -255,6 +256,21 @@ namespace Org.Melrotor.MisaTo.Firma
                 sc.timeStampConfig.nonce = tsa.nonce;
                 sc.timeStampConfig.certReq = tsa.certReq;
                 sc.timeStampConfig.policy = tsa.policy;
+            }
+            if (Principal.pkcs11Control != null && Principal.pkcs11Control != pinControl)
+            {
+                // The PIN is asked on the screen's thread while the files are signed in the
+                // background.
+                pinControl = Principal.pkcs11Control;
+                PKCS11_proxy.PKCS11Control.PinRequest ask = pinControl.askPin;
+                pinControl.askPin = (string token, out string pin) =>
+                {
+                    string given = null;
+                    bool ok = false;
+                    panelWork.Invoke(new MethodInvoker(() => ok = ask(token, out given)));
+                    pin = given;
+                    return ok;
+                };
             }
             sc.LogReg = new LogReg(PluginConnect.Log);
             sc.notifyStatus = NotifyStatus;

@@ -60,21 +60,32 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
                 return (preloadInfo)MemberwiseClone();
             }
 
-            internal bool Matches(X509Certificate2 c)
+            internal bool Matches(Choice choice)
             {
+                if (choice.token != null && (certType != 1 || pKeySt != choice.token.KeyReference))
+                    return false;
                 if (!Utils.isEmpty(hCert))
-                    return string.Equals(c.Thumbprint, hCert, StringComparison.OrdinalIgnoreCase);
-                return !Utils.isEmpty(nSerie) && string.Equals(c.SerialNumber, nSerie, StringComparison.OrdinalIgnoreCase) && c.Subject == sName;
+                    return string.Equals(choice.cert.Thumbprint, hCert, StringComparison.OrdinalIgnoreCase);
+                return !Utils.isEmpty(nSerie) && string.Equals(choice.cert.SerialNumber, nSerie, StringComparison.OrdinalIgnoreCase) && choice.cert.Subject == sName;
             }
 
-            internal void Set(X509Certificate2 c)
+            internal void Set(Choice choice)
             {
-                hCert = c.Thumbprint;
-                nSerie = c.SerialNumber;
-                sName = c.Subject;
-                pKeySt = "";
-                certType = 0;
+                hCert = choice.cert.Thumbprint;
+                nSerie = choice.cert.SerialNumber;
+                sName = choice.cert.Subject;
+                pKeySt = choice.token == null ? "" : choice.token.KeyReference;
+                certType = choice.token == null ? 0 : 1;
             }
+        }
+
+        /// <summary>
+        /// A certificate offered: of the store, or of a token.
+        /// </summary>
+        internal class Choice
+        {
+            public X509Certificate2 cert;
+            public PKCS11Control.TokenCertificate token;
         }
 
         public ManageCert mgr;
@@ -88,23 +99,27 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         }
 
         /// <summary>
-        /// The certificates of the user's "My" store that have a private key.
+        /// The certificates of the user's "My" store that have a private key, and those of the
+        /// tokens of the PKCS#11 modules.
         /// </summary>
-        private static List<X509Certificate2> SigningCertificates()
+        private List<Choice> SigningCertificates()
         {
-            List<X509Certificate2> list = new List<X509Certificate2>();
+            List<Choice> list = new List<Choice>();
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             try
             {
                 store.Open(OpenFlags.ReadOnly);
                 foreach (X509Certificate2 c in store.Certificates)
                     if (c.HasPrivateKey)
-                        list.Add(c);
+                        list.Add(new Choice() { cert = c });
             }
             finally
             {
                 store.Close();
             }
+            if (pkcs11Control != null)
+                foreach (PKCS11Control.TokenCertificate tc in pkcs11Control.GetCertificates())
+                    list.Add(new Choice() { cert = CryptoUtils.X509_BC2MS(tc.certificate), token = tc });
             return list;
         }
 
@@ -115,13 +130,13 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         /// </summary>
         public SelResult selCert(Form f, preloadInfo pinfo, bool activeChecks)
         {
-            List<X509Certificate2> certs = SigningCertificates();
+            List<Choice> certs = SigningCertificates();
             if (certs.Count == 0)
             {
                 MessageBox.Show(f, Lang.getString("Certificate has not a private key to sign"), "MisaTo", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return SelResult.nocert;
             }
-            X509Certificate2 chosen;
+            Choice chosen;
             using (CertSelectForm form = new CertSelectForm(certs, pinfo))
             {
                 if (form.ShowDialog(f) != DialogResult.OK || form.Selected == null)
@@ -129,7 +144,10 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
                 chosen = form.Selected;
             }
             mgr = new ManageCert();
-            mgr.SetCertificate(chosen);
+            if (chosen.token != null)
+                mgr.SetCertificate(chosen.token);
+            else
+                mgr.SetCertificate(chosen.cert);
             if (extraStore != null)
                 foreach (Org.BouncyCastle.X509.X509Certificate c in extraStore.extra)
                     mgr.ExtraStore.Add(CryptoUtils.X509_BC2MS(c));
@@ -138,7 +156,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
                 pinfo.Set(chosen);
             if (activeChecks)
                 mgr.GetRevocation4Chain();
-            LogReg.Log("Certificate selected: " + chosen.Subject);
+            LogReg.Log("Certificate selected: " + chosen.cert.Subject);
             return SelResult.selectionok;
         }
 
@@ -162,14 +180,14 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         private class CertSelectForm : Form
         {
             private readonly ListView list = new ListView();
-            private readonly List<X509Certificate2> certs;
+            private readonly List<Choice> certs;
 
-            public X509Certificate2 Selected
+            public Choice Selected
             {
                 get { return list.SelectedIndices.Count == 0 ? null : certs[list.SelectedIndices[0]]; }
             }
 
-            public CertSelectForm(List<X509Certificate2> certs, preloadInfo pinfo)
+            public CertSelectForm(List<Choice> certs, preloadInfo pinfo)
             {
                 this.certs = certs;
                 Text = "MisaTo";
@@ -183,12 +201,13 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
                 list.Columns.Add("Subject", 260);
                 list.Columns.Add("Certificate authority:", 200);
                 list.Columns.Add("Valid to", 120);
-                foreach (X509Certificate2 c in certs)
+                foreach (Choice choice in certs)
                 {
-                    ListViewItem item = new ListViewItem(c.GetNameInfo(X509NameType.SimpleName, false));
+                    X509Certificate2 c = choice.cert;
+                    ListViewItem item = new ListViewItem(c.GetNameInfo(X509NameType.SimpleName, false) + (choice.token == null ? "" : " [" + choice.token.tokenLabel + "]"));
                     item.SubItems.Add(c.GetNameInfo(X509NameType.SimpleName, true));
                     item.SubItems.Add(c.NotAfter.ToShortDateString());
-                    item.Selected = pinfo != null && pinfo.Matches(c);
+                    item.Selected = pinfo != null && pinfo.Matches(choice);
                     list.Items.Add(item);
                 }
                 if (list.SelectedIndices.Count == 0 && (pinfo == null || Utils.isEmpty(pinfo.hCert)))

@@ -135,6 +135,12 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 csd = AddUnsignedAttributes(sign, csd, out result);
                 return csd;
             }
+            catch (System.Security.Cryptography.CryptographicException e)
+            {
+                sign.LogReg.Log(e);
+                result = new ResultDetailed(ResultDetailed.Result.FAIL, Lang.getString("Failure accessing to digital certificate. If you are using a SmartCard, ensure it's well connected."));
+                return null;
+            }
             catch (Exception e)
             {
                 sign.LogReg.Log(e);
@@ -170,8 +176,14 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             }
         }
 
+        /// <summary>
+        /// The certificate's key, or its token's (through this engine's PKCS#11 control, else
+        /// the one that found the token).
+        /// </summary>
         private ISignatureFactory GetSignatureFactory(ManageCert mgr, DigestAlgorithm alg)
         {
+            if (mgr.token != null)
+                return (pkcs11Control ?? mgr.token.control).GetSignatureFactory(mgr.token, alg.name);
             AsymmetricKeyParameter key = mgr.GetPrivateKey();
             if (key == null)
                 return null;

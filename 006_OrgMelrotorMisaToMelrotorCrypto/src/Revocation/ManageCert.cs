@@ -55,6 +55,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         public static int revocationTimeout = 15;
 
         private CertificateInfo certificate;
+        /// <summary>Set when the key is on a smart card.</summary>
+        public Org.Melrotor.MisaTo.PKCS11_proxy.PKCS11Control.TokenCertificate token;
         private X509Certificate2 certificateMS;
         private AsymmetricKeyParameter privateKey;
         private List<CertificateInfo> chain;
@@ -70,6 +72,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
             certificate = new CertificateInfo(cert);
             certificateMS = null;
             privateKey = null;
+            token = null;
             chain = null;
             revocationDone = false;
         }
@@ -90,6 +93,15 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         {
             SetCertificate(cert);
             privateKey = key;
+        }
+
+        /// <summary>
+        /// A certificate of a token, whose key signs through the token.
+        /// </summary>
+        public void SetCertificate(Org.Melrotor.MisaTo.PKCS11_proxy.PKCS11Control.TokenCertificate tokenCertificate)
+        {
+            SetCertificate(tokenCertificate.certificate);
+            token = tokenCertificate;
         }
 
         public CertificateInfo GetCertificate()
