@@ -28,6 +28,8 @@ namespace Org.Melrotor.MisaTo.ACenter
         internal Panel panelMenu;
         internal Panel panelWork;
         internal Label lblTitle;
+        internal PictureBox themePicture;
+        internal FlowLayoutPanel panelNews;
 
         public MainSuite()
         {
@@ -35,7 +37,18 @@ namespace Org.Melrotor.MisaTo.ACenter
             this.panelMenu = new Panel();
             this.panelWork = new Panel();
             this.lblTitle = new Label();
+            this.themePicture = new PictureBox();
+            this.panelNews = new FlowLayoutPanel();
             base.SuspendLayout();
+            this.themePicture.SizeMode = PictureBoxSizeMode.Zoom;
+            this.themePicture.Size = new Size(200, 120);
+            this.themePicture.Visible = false;
+            this.themePicture.Cursor = Cursors.Hand;
+            this.themePicture.Click += delegate { OpenAddress(Program.themeUrl); };
+            this.panelNews.FlowDirection = FlowDirection.TopDown;
+            this.panelNews.WrapContents = false;
+            this.panelNews.AutoSize = true;
+            this.panelNews.Visible = false;
             this.panelWork.Dock = DockStyle.Fill;
             this.panelMenu.Dock = DockStyle.Top;
             this.panelMenu.Height = 26;
@@ -105,6 +118,14 @@ namespace Org.Melrotor.MisaTo.ACenter
                 this.panelButtons.Controls.Add(b.info.button);
             }
             Lang.changeFormLang(this);
+            // The theme plugin's image closes the column of buttons, its news below it.
+            if (Program.themeImage != null)
+            {
+                this.themePicture.Image = Program.themeImage;
+                this.themePicture.Visible = true;
+            }
+            this.panelButtons.Controls.Add(this.themePicture);
+            this.panelButtons.Controls.Add(this.panelNews);
         }
 
         /// <summary>
@@ -161,12 +182,107 @@ namespace Org.Melrotor.MisaTo.ACenter
                 showPlugin(buttons[0]);
         }
 
-        public void startNews()
+        private static void OpenAddress(string address)
         {
+            if (Utils.isEmpty(address))
+                return;
+            try { System.Diagnostics.Process.Start(address); }
+            catch (Exception e) { LogReg.Log(DateTime.Now.ToString() + " : " + address + " : " + e.Message); }
         }
 
+        /// <summary>
+        /// Shows the theme plugin's news: its title, then an item a line; an item with an
+        /// address ("url") opens it when clicked.
+        /// </summary>
+        public void startNews()
+        {
+            DatosNoticias news = Program.pluginThemeDefNews;
+            if (news == null)
+                return;
+            this.panelNews.Controls.Clear();
+            this.panelNews.Controls.Add(new Label() { Text = news.Titulo, AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) });
+            foreach (Dictionary<string, string> item in news.Datos)
+            {
+                string url;
+                item.TryGetValue("url", out url);
+                string text;
+                if (!item.TryGetValue("title", out text))
+                    text = string.Join(" ", new List<string>(item.Values).ToArray());
+                LinkLabel link = new LinkLabel() { Text = text, AutoSize = true, MaximumSize = new Size(200, 0) };
+                link.LinkClicked += delegate { OpenAddress(url); };
+                this.panelNews.Controls.Add(link);
+            }
+            this.panelNews.Visible = true;
+        }
+
+        /// <summary>
+        /// The versions newer than the running ones in the update file: the program's (code
+        /// "MisaTo") and the upgrade plugins' (their product codes). Each is "code version address".
+        /// </summary>
+        internal static List<string[]> NewerVersions(string updateFile)
+        {
+            List<string[]> newer = new List<string[]>();
+            foreach (string line in updateFile.Split('\n'))
+            {
+                string[] parts = line.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                Version offered;
+                if (parts.Length < 2 || !Version.TryParse(parts[1], out offered))
+                    continue;
+                string running = null;
+                if (parts[0] == "MisaTo")
+                    running = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                else if (Program.upgrade_plugins.ContainsKey(parts[0]))
+                    running = Program.upgrade_plugins[parts[0]].version;
+                Version current;
+                if (running != null && Version.TryParse(running, out current) && offered > current)
+                    newer.Add(parts);
+            }
+            return newer;
+        }
+
+        /// <summary>
+        /// Asks the update address in the background; a newer version is told to the user, who
+        /// can open its address.
+        /// </summary>
         public void trySlientUpdate()
         {
+            string address = Program.settings.gconfig.updateURL;
+            if (Utils.isEmpty(address))
+                return;
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                try
+                {
+                    string file;
+                    using (System.Net.WebClient client = new System.Net.WebClient())
+                        file = client.DownloadString(address);
+                    List<string[]> newer = NewerVersions(file);
+                    if (newer.Count > 0)
+                        this.BeginInvoke(new MethodInvoker(() => tellUpdate(newer[0])));
+                }
+                catch (Exception e)
+                {
+                    LogReg.Log(DateTime.Now.ToString() + " : " + address + " : " + e.Message);
+                }
+            });
+        }
+
+        private void tellUpdate(string[] newer)
+        {
+            LogReg.Log(DateTime.Now.ToString() + " : newer version " + newer[0] + " " + newer[1]);
+            using (Form dialog = new Form())
+            {
+                dialog.Text = "MisaTo";
+                dialog.Name = "UpdateDialog";
+                dialog.ClientSize = new Size(420, 120);
+                dialog.StartPosition = FormStartPosition.CenterParent;
+                Label text = new Label() { Text = Lang.getString("A newer version of MisaTo has been detected .\nFOR YOUR SECURITY, you should update your computer."), Left = 10, Top = 10, Size = new Size(400, 60) };
+                Button access = new Button() { Text = Lang.getString("Access update"), Left = 150, Top = 80, AutoSize = true, DialogResult = DialogResult.OK };
+                Button ignore = new Button() { Text = Lang.getString("Ignore Update"), Left = 290, Top = 80, AutoSize = true, DialogResult = DialogResult.Cancel };
+                dialog.Controls.AddRange(new Control[] { text, access, ignore });
+                if (dialog.ShowDialog(this) == DialogResult.OK && newer.Length > 2)
+                    OpenAddress(newer[2]);
+            }
         }
 
         public void activePortableMode()

@@ -663,12 +663,16 @@ namespace Org.Melrotor.MisaTo.ACenter
                 return;
             System.Configuration.Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(configfile, ConfigurationUserLevel.PerUserRoamingAndLocal);
             
-            foreach (ConfigurationSectionGroup a in configuration.SectionGroups)
+            // Through the keys: Mono's collections of groups and sections enumerate their names,
+            // and a group of machine.config that Mono cannot make comes back null.
+            foreach (string groupName in configuration.SectionGroups.Keys)
             {
-                if (a.Name.Equals("userSettings"))
+                ConfigurationSectionGroup a = configuration.SectionGroups[groupName];
+                if (a != null && groupName.Equals("userSettings"))
                 {
-                    foreach (ConfigurationSection b in a.Sections)
+                    foreach (string sectionName in a.Sections.Keys)
                     {
+                        ConfigurationSection b = a.Sections[sectionName];
                         if (b.SectionInformation.Name.Equals("MisaTo.Properties.Settings"))
                         {
                             ClientSettingsSection section = (ClientSettingsSection)b;

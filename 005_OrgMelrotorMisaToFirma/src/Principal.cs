@@ -43,8 +43,9 @@ namespace Org.Melrotor.MisaTo.Firma
         public static string globalConfigPath;
         /// <summary>The chosen certificate, null until one is chosen.</summary>
         public static ManageCert manageCert;
-        public static SignConfig signConfig;
-        public static FirmaConfiguration firmaConfiguration;
+        private static SignConfig sc;
+        private static FirmaConfiguration fc;
+        private static string configFolder;
         private static FirmaSettings settings;
 
         static Principal()
@@ -52,44 +53,66 @@ namespace Org.Melrotor.MisaTo.Firma
             SystemTSA.initSystemTSA();
         }
 
+        public static SignConfig signConfig
+        {
+            get { Load(); return sc; }
+        }
+
+        public static FirmaConfiguration firmaConfiguration
+        {
+            get { Load(); return fc; }
+        }
+
         /// <summary>
-        /// Reads the configuration kept in that folder. The first time it is made with the
-        /// defaults and what the settings of older versions held, and saved.
+        /// The folder of the configuration. It is read at its first use, so the host's migration
+        /// of older settings (migrateV1) comes in before a first configuration is made.
         /// </summary>
         public static string setDirConfig
         {
             set
             {
-                string path = Path.Combine(value, "firma.xml");
-                settings = new FirmaSettings();
-                CustomXmlSettingsProvider.SetConfigutarionAssemblies(settings, new List<Assembly>() { typeof(Principal).Assembly, typeof(SignConfig).Assembly });
-                CustomXmlSettingsProvider.SetConfigutarionPath(settings, path);
-                if (!File.Exists(path) || settings.signConfig == null || settings.firmaConfiguration == null)
-                {
-                    signConfig = new SignConfig(true);
-                    firmaConfiguration = new FirmaConfiguration(true);
-                    MigrateConfig.migrate(signConfig, firmaConfiguration);
-                }
-                else
-                {
-                    signConfig = settings.signConfig;
-                    firmaConfiguration = settings.firmaConfiguration;
-                }
-                signConfig.Fix();
-                firmaConfiguration.Fix();
-                if (firmaConfiguration.infoCert == null)
-                    firmaConfiguration.infoCert = new StoreManager.preloadInfo(null, null, null, null, 0);
-                Save();
+                configFolder = value;
+                settings = null;
             }
+        }
+
+        /// <summary>
+        /// Reads firma.xml. The first time it is made with the defaults and what the settings of
+        /// older versions held, and saved.
+        /// </summary>
+        private static void Load()
+        {
+            if (settings != null || configFolder == null)
+                return;
+            string path = Path.Combine(configFolder, "firma.xml");
+            settings = new FirmaSettings();
+            CustomXmlSettingsProvider.SetConfigutarionAssemblies(settings, new List<Assembly>() { typeof(Principal).Assembly, typeof(SignConfig).Assembly });
+            CustomXmlSettingsProvider.SetConfigutarionPath(settings, path);
+            if (!File.Exists(path) || settings.signConfig == null || settings.firmaConfiguration == null)
+            {
+                sc = new SignConfig(true);
+                fc = new FirmaConfiguration(true);
+                MigrateConfig.migrate(sc, fc);
+            }
+            else
+            {
+                sc = settings.signConfig;
+                fc = settings.firmaConfiguration;
+            }
+            sc.Fix();
+            fc.Fix();
+            if (fc.infoCert == null)
+                fc.infoCert = new StoreManager.preloadInfo(null, null, null, null, 0);
+            Save();
         }
 
         public static void Save()
         {
             if (settings == null)
                 return;
-            signConfig.genericConfig.xsVersion = xsVersion;
-            settings.signConfig = signConfig;
-            settings.firmaConfiguration = firmaConfiguration;
+            sc.genericConfig.xsVersion = xsVersion;
+            settings.signConfig = sc;
+            settings.firmaConfiguration = fc;
             settings.Save();
         }
 
@@ -99,7 +122,7 @@ namespace Org.Melrotor.MisaTo.Firma
         /// </summary>
         public static void UpPkcs11()
         {
-            if (firmaConfiguration != null && firmaConfiguration.infoCert != null && firmaConfiguration.infoCert.certType != 0)
+            if (fc != null && fc.infoCert != null && fc.infoCert.certType != 0)
                 manageCert = null;
         }
 
@@ -110,8 +133,8 @@ namespace Org.Melrotor.MisaTo.Firma
         public static void MigrateTimeStamp()
         {
             SystemTSA.initSystemTSA();
-            if (firmaConfiguration != null)
-                firmaConfiguration.Fix();
+            if (fc != null)
+                fc.Fix();
             Properties.Settings.Default.migrateTSA = false;
         }
     }

@@ -26,6 +26,13 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.Options
         public bool enabledUpdates;
         [CustomSerializable]
         public string lastAppVersionRunning;
+        /// <summary>
+        /// Where the newest versions are told: a text file with a line "code version [address]"
+        /// for the program (code "MisaTo") and for each upgrade plugin (its product code). Empty
+        /// means no check.
+        /// </summary>
+        [CustomSerializable]
+        public string updateURL;
 
         public GlobalConfig()
         {
