@@ -15,6 +15,8 @@ namespace Org.Melrotor.MisaTo.Tests
 
         public readonly string Home;
         public string Output;
+        /// <summary>More variables for the program's environment.</summary>
+        public readonly System.Collections.Generic.Dictionary<string, string> Environment = new System.Collections.Generic.Dictionary<string, string>();
 
         public ProgramRun()
         {
@@ -51,7 +53,7 @@ namespace Org.Melrotor.MisaTo.Tests
 
         public int RunIn(string folder, string args, int timeoutMs = 60000)
         {
-            bool display = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"));
+            bool display = !string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("DISPLAY"));
             ProcessStartInfo psi = new ProcessStartInfo(display ? "mono" : "xvfb-run",
                 (display ? "" : "-a mono ") + "\"" + Path.Combine(folder, "MisaTo.exe") + "\" " + args);
             psi.UseShellExecute = false;
@@ -61,6 +63,8 @@ namespace Org.Melrotor.MisaTo.Tests
             psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
             psi.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(Home, ".local", "share");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            foreach (var variable in Environment)
+                psi.EnvironmentVariables[variable.Key] = variable.Value;
             using (Process p = Process.Start(psi))
             {
                 var stdout = p.StandardOutput.ReadToEndAsync();

@@ -112,7 +112,7 @@ namespace Org.Melrotor.MisaTo.Tests
             ACenter.Program.plugins.Add("sign", new PluginBase.PluginConnect.PluginInfo() { plugin = sign });
             suite.setup();
             suite.Show();
-            Assert.Equal(new[] { "sign", "timestamp" }, suite.panelButtons.Controls.Cast<System.Windows.Forms.Button>().Select(b => b.Text));
+            Assert.Equal(new[] { "sign", "timestamp" }, suite.panelButtons.Controls.OfType<System.Windows.Forms.Button>().Select(b => b.Text));
 
             suite.startDefaultPlugin();
             Assert.Equal("SIGN", suite.lblTitle.Text);

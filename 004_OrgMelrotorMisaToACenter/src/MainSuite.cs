@@ -249,6 +249,8 @@ namespace Org.Melrotor.MisaTo.ACenter
             string address = Program.settings.gconfig.updateURL;
             if (Utils.isEmpty(address))
                 return;
+            // The answer comes back through BeginInvoke, which needs the window's handle.
+            this.CreateHandle();
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
                 try
