@@ -95,7 +95,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
                 {
                     // A malformed token is swallowed and treated as absent so the later sources
                     // still get a chance.
-                    Byte[] signTime = (Byte[])counterSigns[0].SignedContent.GetContent();
+                    Byte[] signTime = ((CmsProcessableByteArray)counterSigns[0].SignedContent).GetByteArray();
                     TstInfo tstInfo = TstInfo.GetInstance(
                                      Asn1Object.FromByteArray(signTime));
                     signingTime = tstInfo.GenTime.ToDateTime().ToLocalTime();
@@ -294,7 +294,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
             {
                 return;
             }
-            System.Collections.Hashtable signedAttributes = this.sig.SignedAttributes.ToHashtable();
+            System.Collections.Hashtable signedAttributes = new System.Collections.Hashtable((System.Collections.IDictionary)this.sig.SignedAttributes.ToDictionary());
             //comprobamos si el tipo de Firma es EPES (RFC 3126)
             if (signedAttributes != null &&
                 signedAttributes.ContainsKey(CryptoUtils.OID.getDOI("commitmentType")) ||
@@ -357,9 +357,9 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
 
                     // Hash algorithms other than SHA-1 and SHA-256 leave policyHashAlg at its
                     // default while the hash value is still stored.
-                    if (sigPolicyId.SigPolicyHash.HashAlgorithm.ObjectID == DigestAlgorithm.FromName("SHA1").id)
+                    if (sigPolicyId.SigPolicyHash.HashAlgorithm.Algorithm.Equals(DigestAlgorithm.FromName("SHA1").id))
                         epesFirmante.policyHashAlg = PolicyHashAlg.SHA1;
-                    else if (sigPolicyId.SigPolicyHash.HashAlgorithm.ObjectID == DigestAlgorithm.FromName("SHA256").id)
+                    else if (sigPolicyId.SigPolicyHash.HashAlgorithm.Algorithm.Equals(DigestAlgorithm.FromName("SHA256").id))
                         epesFirmante.policyHashAlg = PolicyHashAlg.SHA256;
 
                     epesFirmante.policyHashValue = Convert.ToBase64String(sigPolicyId.SigPolicyHash.GetHashValue());
