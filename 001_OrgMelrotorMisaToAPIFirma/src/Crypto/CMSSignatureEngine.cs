@@ -42,38 +42,12 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
         /// </summary>
         public ResultDetailed DoSignatureToFile(SignConfig sign, DataToSign data)
         {
-            try
-            {
-                SignatureEngine.CheckChainFlags(sign, true);
-                string outfile = sign.genericConfig.modoDeSalida.getPathFirma(data.FileName, sign);
-                if (outfile == null)
-                    throw new IOException(Lang.getString("Problem on file access"));
-                sign.change_status(data.FileName, status.PROCESSING);
-                ResultDetailed result;
-                CmsSignedData csd;
-                using (Stream input = data.OpenStream())
-                    csd = DoSignatureToCms(sign, new DataToSign(input), out result, false);
-                if ((ResultDetailed.Result)result == ResultDetailed.Result.FAIL)
+            return SignatureEngine.DoDetachedToFile(sign, data, () => SignatureEngine.CheckChainFlags(sign, true),
+                (DataToSign input, out ResultDetailed result) =>
                 {
-                    sign.change_status(data.FileName, status.ERROR, result.info);
-                    return result;
-                }
-                data.outStreams.Add("outfile", outfile);
-                Stream os = data.outStreams.Open("outfile", FileMode.Create);
-                byte[] encoded = csd.GetEncoded();
-                os.Write(encoded, 0, encoded.Length);
-                data.outStreams.CloseAll();
-                sign.change_status(data.FileName, status.FINISHED);
-                return ResultDetailed.Result.OK;
-            }
-            catch (Exception e)
-            {
-                sign.LogReg.Log(e);
-                data.outStreams.EraseAllOpen();
-                string message = e is IOException ? Lang.getString("Problem on file access") : e.Message;
-                sign.change_status(data.FileName, status.ERROR, message);
-                return new ResultDetailed(ResultDetailed.Result.FAIL, message);
-            }
+                    CmsSignedData csd = DoSignatureToCms(sign, input, out result, false);
+                    return (ResultDetailed.Result)result == ResultDetailed.Result.FAIL ? null : csd.GetEncoded();
+                });
         }
 
         /// <summary>

@@ -6,6 +6,51 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
 {
     public class SignatureEngine
     {
+        /// <summary>
+        /// The encoded output for the data, or null with a failed result.
+        /// </summary>
+        internal delegate byte[] DetachedOutput(DataToSign input, out ResultDetailed result);
+
+        /// <summary>
+        /// Writes the detached output of a file (a signature or a timestamp) to the path that
+        /// ModoDeSalida gives, the file's status following; check runs first, when given.
+        /// </summary>
+        internal static ResultDetailed DoDetachedToFile(SignConfig sign, DataToSign data, System.Action check, DetachedOutput output)
+        {
+            try
+            {
+                if (check != null)
+                    check();
+                string outfile = sign.genericConfig.modoDeSalida.getPathFirma(data.FileName, sign);
+                if (outfile == null)
+                    throw new IOException(Lang.getString("Problem on file access"));
+                sign.change_status(data.FileName, status.PROCESSING);
+                ResultDetailed result;
+                byte[] encoded;
+                using (Stream input = data.OpenStream())
+                    encoded = output(new DataToSign(input), out result);
+                if (encoded == null)
+                {
+                    sign.change_status(data.FileName, status.ERROR, result.info);
+                    return result;
+                }
+                data.outStreams.Add("outfile", outfile);
+                Stream os = data.outStreams.Open("outfile", FileMode.Create);
+                os.Write(encoded, 0, encoded.Length);
+                data.outStreams.CloseAll();
+                sign.change_status(data.FileName, status.FINISHED);
+                return ResultDetailed.Result.OK;
+            }
+            catch (System.Exception e)
+            {
+                sign.LogReg.Log(e);
+                data.outStreams.EraseAllOpen();
+                string message = e is IOException ? Lang.getString("Problem on file access") : e.Message;
+                sign.change_status(data.FileName, status.ERROR, message);
+                return new ResultDetailed(ResultDetailed.Result.FAIL, message);
+            }
+        }
+
         public static void CheckChainFlags(SignConfig sign, bool online)
         {
             CheckChainFlags(sign, online, false);
