@@ -60,17 +60,18 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
                 GlobalCmsDigest = Digest.FromPrecalculatedData(tinfo.MessageImprint.HashAlgorithm.Algorithm, tinfo.MessageImprint.GetHashedMessage());
             }
             byte[] content = cms.SignedContent == null ? null : ((CmsProcessableByteArray)cms.SignedContent).GetByteArray();
+            List<X509Certificate> certs = getAllInternalX509Recursive();
             foreach (SignerInformation si in cms.GetSignerInfos().GetSigners())
             {
                 CmsSigner signer = new CmsSigner(si, this);
                 signers.Add(signer);
-                setup(signer, content);
+                setup(signer, certs, content);
                 byte[] signature = new TimeStampedDataReference(si).getData();
                 foreach (SignerInformation counter in si.GetCounterSignatures().GetSigners())
                 {
                     CmsSigner counterSigner = new CmsSigner(counter, this, true);
                     signer.sinfoChilds.Add(counterSigner);
-                    setup(counterSigner, signature);
+                    setup(counterSigner, certs, signature);
                 }
                 foreach (CmsSignedData token in CryptoUtils.getSignedData(si.UnsignedAttributes, "timeStampToken"))
                 {
@@ -84,12 +85,11 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
         }
 
         /// <summary>
-        /// Finds the signer's certificate, checks the signature and, with the content at hand,
-        /// its digest; then the chain and the EPES data.
+        /// Finds the signer's certificate among those given, checks the signature and, with the
+        /// content at hand, its digest; then the chain and the EPES data.
         /// </summary>
-        private void setup(CmsSigner signer, byte[] content)
+        private void setup(CmsSigner signer, List<X509Certificate> certs, byte[] content)
         {
-            List<X509Certificate> certs = getAllInternalX509Recursive();
             X509Certificate cert = certs.Find(c => signer.sig.SignerID.Match(c));
             if (cert == null)
             {
