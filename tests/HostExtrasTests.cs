@@ -111,6 +111,7 @@ public class ReportPlugin : PluginConnect {
         {
             Directory.CreateDirectory(Path.Combine(app, "Certs", "Extra"));
             File.Copy(TestPki.File("ca.crt"), Path.Combine(app, "Certs", "Extra", "ca.pem"));
+            File.WriteAllText(Path.Combine(app, "Certs", "Extra", "readme.txt"), "not a certificate");
             Assert.Equal(1, run.RunIn(app, "silent"));
             SetGlobal("enabledUpdates", "False");
             run.RunIn(app, "");

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using iTextSharp.text.pdf;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Cms;
@@ -12,8 +14,9 @@ namespace Org.Melrotor.MisaTo.Tests
 {
     /// <summary>
     /// Revocation data from the test PKI's OCSP responder and CRL server: the checks, CAdES-C
-    /// and CAdES-XL, PAdES-LTV.
+    /// and CAdES-XL, PAdES-LTV. They run alone, so the responder's log counts their requests.
     /// </summary>
+    [Collection("revocation")]
     public class RevocationTests
     {
         private readonly string work = Path.Combine(Path.GetTempPath(), "misato-rev-" + System.Guid.NewGuid().ToString("N"));
@@ -64,6 +67,38 @@ namespace Org.Melrotor.MisaTo.Tests
                 TestPki.Manager("norevocation").GetChainFlags(ManageCert._ChainFlagsEnum.ALL_ERRORS & ~ManageCert._ChainFlagsEnum.CERT_TRUST_IS_UNTRUSTED_ROOT));
         }
 
+        private static int OcspRequests()
+        {
+            Thread.Sleep(500);
+            using (StreamReader log = new StreamReader(new FileStream(TestPki.File("server-" + TestPki.OcspPort + ".log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return Regex.Matches(log.ReadToEnd(), "Received request").Count;
+        }
+
+        [Fact]
+        public void RevocationStatusIsRememberedOnlyForTheCacheTime()
+        {
+            int saved = ManageCert.cacheMinutes;
+            try
+            {
+                int before = OcspRequests();
+                ManageCert.cacheMinutes = 0;
+                ManageCert mgr = TestPki.Manager("good");
+                mgr.GetRevocation4Chain();
+                mgr.GetChainFlags(ManageCert._ChainFlagsEnum.ALL_ERRORS);
+                Assert.Equal(before + 2, OcspRequests());
+
+                ManageCert.cacheMinutes = 5;
+                mgr = TestPki.Manager("good");
+                mgr.GetRevocation4Chain();
+                Assert.Equal(ManageCert._ChainFlagsEnum.CERT_TRUST_NO_ERROR, mgr.GetChainFlags(ManageCert._ChainFlagsEnum.CERT_TRUST_IS_REVOKED));
+                Assert.Equal(before + 2, OcspRequests());
+            }
+            finally
+            {
+                ManageCert.cacheMinutes = saved;
+            }
+        }
+
         [Theory]
         [InlineData(CMSType.CAdES_C)]
         [InlineData(CMSType.CAdES_XL)]
@@ -108,5 +143,10 @@ namespace Org.Melrotor.MisaTo.Tests
             TestPki.Tool("pdfsig", "\"" + signed + "\"", out output);
             Assert.Contains("Signature is Valid", output);
         }
+    }
+
+    [CollectionDefinition("revocation", DisableParallelization = true)]
+    public class RevocationCollection
+    {
     }
 }

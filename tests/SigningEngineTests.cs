@@ -227,6 +227,7 @@ namespace Org.Melrotor.MisaTo.Tests
             ResultDetailed r = new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(pdf));
             Assert.Equal(message, r.info);
             Assert.Contains(message, errors);
+            Assert.False(File.Exists(Path.Combine(work, "protected_signed.pdf")));
         }
 
         [Theory]

@@ -159,12 +159,13 @@ namespace Org.Melrotor.MisaTo.ACenter
                 this.panelMenu.Controls.Clear();
             }
             current = b.plugin;
-            Proc<string> beforeShow = b.plugin.getProperty("beforeShow") as Proc<string>;
-            if (beforeShow != null)
-                beforeShow(b.name);
             PluginBase.Delegates.Func<string, string> altTitle = b.plugin.getProperty("getAltTitle") as PluginBase.Delegates.Func<string, string>;
             string title = altTitle == null ? null : altTitle(b.name);
             refreshLabel(Utils.isEmpty(title) ? b.plugin.getTitle() : title, null);
+            // beforeShow comes after, so the plugin may add its own information to the title.
+            Proc<string> beforeShow = b.plugin.getProperty("beforeShow") as Proc<string>;
+            if (beforeShow != null)
+                beforeShow(b.name);
         }
 
         /// <summary>
@@ -279,9 +280,12 @@ namespace Org.Melrotor.MisaTo.ACenter
                 dialog.ClientSize = new Size(420, 120);
                 dialog.StartPosition = FormStartPosition.CenterParent;
                 Label text = new Label() { Text = Lang.getString("A newer version of MisaTo has been detected .\nFOR YOUR SECURITY, you should update your computer."), Left = 10, Top = 10, Size = new Size(400, 60) };
-                Button access = new Button() { Text = Lang.getString("Access update"), Left = 150, Top = 80, AutoSize = true, DialogResult = DialogResult.OK };
-                Button ignore = new Button() { Text = Lang.getString("Ignore Update"), Left = 290, Top = 80, AutoSize = true, DialogResult = DialogResult.Cancel };
-                dialog.Controls.AddRange(new Control[] { text, access, ignore });
+                Button access = new Button() { Text = Lang.getString("Access update"), AutoSize = true, DialogResult = DialogResult.OK };
+                Button ignore = new Button() { Text = Lang.getString("Ignore Update"), AutoSize = true, DialogResult = DialogResult.Cancel };
+                // The buttons size to their texts, which are longer in some languages.
+                FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft };
+                buttons.Controls.AddRange(new Control[] { ignore, access });
+                dialog.Controls.AddRange(new Control[] { text, buttons });
                 if (dialog.ShowDialog(this) == DialogResult.OK && newer.Length > 2)
                     OpenAddress(newer[2]);
             }

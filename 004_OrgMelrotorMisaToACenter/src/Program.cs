@@ -500,7 +500,7 @@ namespace Org.Melrotor.MisaTo.ACenter
                         {
                             fs = new FileStream(fullname, FileMode.Open, FileAccess.Read);
                             Org.BouncyCastle.X509.X509Certificate cert = certParser.ReadCertificate(fs);
-                            globalStores.extra.Add(cert);
+                            if (cert != null) globalStores.extra.Add(cert);
                             fs.Close();
                         }
                         catch
@@ -523,7 +523,7 @@ namespace Org.Melrotor.MisaTo.ACenter
 
                             fs = new FileStream(fullname, FileMode.Open, FileAccess.Read);
                             Org.BouncyCastle.X509.X509Certificate certificado = certParser.ReadCertificate(fs);
-                            globalStores.extra.Add(certificado);
+                            if (certificado != null) globalStores.extra.Add(certificado);
                             fs.Close();
                         }
                         catch

@@ -115,6 +115,8 @@ namespace Org.Melrotor.MisaTo.Firma
         private void UpdateCertLabel()
         {
             lbCert.Text = Principal.manageCert == null ? "" : Lang.getString("Signature") + ": " + utils.getCertName();
+            if (PluginConnect.funcionLabel != null)
+                PluginConnect.funcionLabel(Lang.getString(timestampMode ? "TIMESTAMP" : "SIGN"), Principal.manageCert == null ? null : utils.getCertName());
         }
 
         private void Rebind()
@@ -240,6 +242,7 @@ namespace Org.Melrotor.MisaTo.Firma
                 store.extraStore = Principal.globalCertStores;
                 store.LogReg = new LogReg(PluginConnect.Log);
                 CertWait wait = new CertWait(Lang.getString("Checking revocation"), Properties.Resources.comprobandoelestadodelfiche);
+                store.beforeMessage = delegate { wait.Hide(); };
                 wait.Show(owner);
                 StoreManager.SelResult checkResult = utils.SelCertificate(store, true, owner, sc, Principal.firmaConfiguration);
                 wait.Close();

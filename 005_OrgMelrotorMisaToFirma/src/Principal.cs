@@ -111,6 +111,7 @@ namespace Org.Melrotor.MisaTo.Firma
             if (settings == null)
                 return;
             sc.genericConfig.xsVersion = xsVersion;
+            ManageCert.cacheMinutes = fc.timeCache;
             settings.signConfig = sc;
             settings.firmaConfiguration = fc;
             settings.Save();

@@ -91,6 +91,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         public ManageCert mgr;
         public GlobalCertStores extraStore;
         public LogReg LogReg = new LogReg(null);
+        /// <summary>Called before checkCert tells the user why a certificate is refused.</summary>
+        public MethodInvoker beforeMessage;
         private PKCS11Control pkcs11Control;
 
         public StoreManager(PKCS11Control pkcs11Control)
@@ -173,7 +175,11 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
             LogReg.Log(message);
             bool refused = (found & cancelErrors) != 0;
             if (refused && f != null)
+            {
+                if (beforeMessage != null)
+                    beforeMessage();
                 MessageBox.Show(f, Lang.getString("Certificate doesn't meet the stablished requirements") + "\n\n" + message, "MisaTo", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             return !refused;
         }
 

@@ -94,6 +94,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                     {
                         sign.change_status(data.FileName, status.ERROR,
                         Lang.getString("PDF with Usage Rights cannot be modified."));
+                        data.outStreams.EraseAllOpen();
                         return new ResultDetailed(ResultDetailed.Result.FAIL, Lang.getString("PDF with Usage Rights cannot be modified."));
                     }
                 }

@@ -54,6 +54,11 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         /// <summary>Seconds an OCSP or CRL server has to answer.</summary>
         public static int revocationTimeout = 15;
 
+        /// <summary>Minutes a certificate's revocation status fetched online is remembered (0: not remembered).</summary>
+        public static int cacheMinutes;
+
+        private static readonly Dictionary<X509Certificate, KeyValuePair<DateTime, RevocationInfo>> cache = new Dictionary<X509Certificate, KeyValuePair<DateTime, RevocationInfo>>();
+
         private CertificateInfo certificate;
         /// <summary>Set when the key is on a smart card.</summary>
         public Org.Melrotor.MisaTo.PKCS11_proxy.PKCS11Control.TokenCertificate token;
@@ -64,6 +69,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         private DateTime? timeReference;
         private _ChainFlagsEnum revocationFlags;
         private bool revocationDone;
+        /// <summary>The revocation data was fetched online, not read from a signature.</summary>
+        private bool revocationOnline;
 
         public X509Certificate2Collection ExtraStore = new X509Certificate2Collection();
 
@@ -270,7 +277,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
                 flags |= _ChainFlagsEnum.CERT_TRUST_IS_UNTRUSTED_ROOT;
             if ((asked & RevocationFlags) != 0)
             {
-                if (!revocationDone)
+                if (!revocationDone || revocationOnline)
                     GetRevocation4Chain();
                 flags |= revocationFlags;
             }
@@ -304,7 +311,8 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
 
         /// <summary>
         /// For each certificate of the chain but the root: OCSP at the URL of its AIA, else the
-        /// CRL of its CDP. What cannot be had is kept as flags for GetChainFlags.
+        /// CRL of its CDP, or the status remembered for cacheMinutes. What cannot be had is kept
+        /// as flags for GetChainFlags.
         /// </summary>
         public void GetRevocation4Chain()
         {
@@ -326,12 +334,22 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
                 List<string> ocspUrls = GetUrls(ci.certificate, true);
                 List<string> crlUrls = GetUrls(ci.certificate, false);
                 RevocationInfo info = null;
-                foreach (string url in ocspUrls)
-                    if (info == null)
-                        info = TryOcsp(ci.certificate, issuer, url);
-                foreach (string url in crlUrls)
-                    if (info == null)
-                        info = TryCrl(ci.certificate, issuer, url);
+                KeyValuePair<DateTime, RevocationInfo> cached;
+                lock (cache)
+                    if (cache.TryGetValue(ci.certificate, out cached) && DateTime.Now < cached.Key.AddMinutes(cacheMinutes))
+                        info = cached.Value;
+                if (info == null)
+                {
+                    foreach (string url in ocspUrls)
+                        if (info == null)
+                            info = TryOcsp(ci.certificate, issuer, url);
+                    foreach (string url in crlUrls)
+                        if (info == null)
+                            info = TryCrl(ci.certificate, issuer, url);
+                    if (info != null)
+                        lock (cache)
+                            cache[ci.certificate] = new KeyValuePair<DateTime, RevocationInfo>(DateTime.Now, info);
+                }
                 if (info == null)
                 {
                     revocationFlags |= _ChainFlagsEnum.CERT_TRUST_NO_OCSP_RESPONSE;
@@ -343,6 +361,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
                 revocationFlags |= StateFlags(info, time);
             }
             revocationDone = true;
+            revocationOnline = true;
         }
 
         private static _ChainFlagsEnum StateFlags(RevocationInfo info, DateTime time)
@@ -411,6 +430,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
                     revocationFlags |= StateFlags(info, time);
             }
             revocationDone = true;
+            revocationOnline = false;
             return true;
         }
 
