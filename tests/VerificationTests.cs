@@ -182,13 +182,86 @@ namespace Org.Melrotor.MisaTo.Tests
             Assert.Equal(valid, file.signatures[0].signer.getMatch().matchData);
         }
 
+        /// <summary>
+        /// A reference that names no element fails alone: the document's other signature is
+        /// still read and valid.
+        /// </summary>
         [Fact]
-        public void PemBodyIsReadAndParsed()
+        public void ReferenceNamingNothingFailsOnlyItsSignature()
+        {
+            X509Certificate2 cert = TestPki.Certificate("good");
+            XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
+            doc.LoadXml("<invoice><amount Id=\"a1\">100</amount></invoice>");
+            SignedXml signed = new SignedXml(doc) { SigningKey = cert.PrivateKey };
+            signed.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
+            signed.AddReference(new Reference("#a1") { DigestMethod = SignedXml.XmlDsigSHA256Url });
+            signed.KeyInfo = new KeyInfo();
+            signed.KeyInfo.AddClause(new KeyInfoX509Data(cert));
+            signed.ComputeSignature();
+            XmlElement signature = signed.GetXml();
+            doc.DocumentElement.AppendChild(doc.ImportNode(signature, true));
+            XmlDocumentFragment other = doc.CreateDocumentFragment();
+            other.InnerXml = signature.OuterXml.Replace("URI=\"#a1\"", "URI=\"#missing\"");
+            doc.DocumentElement.AppendChild(other);
+
+            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
+            Assert.Equal(2, file.signatures.Count);
+            Assert.True(file.signatures[0].signer.getMatch().matchData);
+            Assert.False(file.signatures[1].signer.getMatch().matchData);
+        }
+
+        /// <summary>
+        /// Exclusive c14n keeps the namespace of a listed prefix that the referenced element only
+        /// inherits and uses in its text; signed by xmlsec1.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void InclusiveNamespacesPrefixListKeepsAnInheritedNamespace(bool tampered)
+        {
+            string template = Path.Combine(work, "template.xml"), signedPath = Path.Combine(work, "signed.xml");
+            File.WriteAllText(template, "<invoice xmlns:m=\"urn:misato\"><data Id=\"d1\"><kind>m:order</kind></data>"
+                + "<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"><ds:SignedInfo><ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"/>"
+                + "<ds:SignatureMethod Algorithm=\"http://www.w3.org/2001/04/xmldsig-more#rsa-sha256\"/><ds:Reference URI=\"#d1\"><ds:Transforms>"
+                + "<ds:Transform Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"><ec:InclusiveNamespaces xmlns:ec=\"http://www.w3.org/2001/10/xml-exc-c14n#\" PrefixList=\"m\"/></ds:Transform></ds:Transforms>"
+                + "<ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue/></ds:Reference></ds:SignedInfo><ds:SignatureValue/>"
+                + "<ds:KeyInfo><ds:X509Data><ds:X509Certificate/></ds:X509Data></ds:KeyInfo></ds:Signature></invoice>");
+            string output;
+            Assert.True(TestPki.Tool("xmlsec1", "--sign --privkey-pem good.key,good.crt --id-attr:Id data --output \"" + signedPath + "\" \"" + template + "\"", out output) == 0, output);
+            XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
+            doc.Load(signedPath);
+            if (tampered)
+                doc.DocumentElement.SetAttribute("xmlns:m", "urn:changed");
+
+            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
+            Assert.Equal(!tampered, file.signatures[0].signer.getMatch().matchData);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RsaPssSignatureIsVerifiedWithItsParameters(bool tampered)
+        {
+            string doc = Path.Combine(work, "doc.txt"), p7b = Path.Combine(work, "doc.p7b");
+            File.WriteAllText(doc, "pss");
+            string output;
+            Assert.True(TestPki.Tool("openssl", "cms -sign -binary -in \"" + doc + "\" -signer good.crt -inkey good.key -keyopt rsa_padding_mode:pss -outform DER -out \"" + p7b + "\"", out output) == 0, output);
+            byte[] signature = File.ReadAllBytes(p7b);
+            // The signature value is the last field of the structure.
+            if (tampered)
+                signature[signature.Length - 1] ^= 1;
+            Assert.Equal(!tampered, Read(signature).signers[0].match.matchAttributes);
+        }
+
+        [Theory]
+        [InlineData("\n")]
+        [InlineData("\r\n")]
+        public void PemBodyIsReadAndParsed(string lineEnd)
         {
             MemoryStream pem = new MemoryStream();
-            byte[] before = System.Text.Encoding.ASCII.GetBytes("Subject: test CA\n");
+            byte[] before = System.Text.Encoding.ASCII.GetBytes("Subject: test CA" + lineEnd);
             pem.Write(before, 0, before.Length);
-            byte[] body = File.ReadAllBytes(TestPki.File("ca.crt"));
+            byte[] body = System.Text.Encoding.ASCII.GetBytes(File.ReadAllText(TestPki.File("ca.crt")).Replace("\n", lineEnd));
             pem.Write(body, 0, body.Length);
             pem.Position = 0;
             string read = new StreamReader(new PemStreamReader(pem, "certificate")).ReadToEnd();

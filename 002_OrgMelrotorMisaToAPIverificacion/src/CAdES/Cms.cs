@@ -5,7 +5,9 @@ using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.Tsp;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities;
 using Org.BouncyCastle.X509;
@@ -123,7 +125,16 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
             try
             {
                 AsymmetricKeyParameter key = cert.GetPublicKey();
-                ISigner verifier = SignerUtilities.GetSigner(algorithm.name.Replace("-", "") + "with" + (key is RsaKeyParameters ? "RSA" : "ECDSA"));
+                ISigner verifier;
+                if (si.EncryptionAlgOid == PkcsObjectIdentifiers.IdRsassaPss.Id)
+                {
+                    // RSASSA-PSS: its hash, mask hash and salt length are the SignerInfo's parameters.
+                    RsassaPssParameters pss = RsassaPssParameters.GetInstance(si.EncryptionAlgParams);
+                    verifier = new PssSigner(new RsaBlindedEngine(), DigestUtilities.GetDigest(pss.HashAlgorithm.Algorithm),
+                        DigestUtilities.GetDigest(Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier.GetInstance(pss.MaskGenAlgorithm.Parameters).Algorithm), pss.SaltLength.IntValueExact);
+                }
+                else
+                    verifier = SignerUtilities.GetSigner(algorithm.name.Replace("-", "") + "with" + (key is RsaKeyParameters ? "RSA" : "ECDSA"));
                 verifier.Init(false, key);
                 byte[] attributes = si.GetEncodedSignedAttributes();
                 verifier.BlockUpdate(attributes, 0, attributes.Length);

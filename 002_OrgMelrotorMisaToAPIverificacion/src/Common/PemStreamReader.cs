@@ -41,10 +41,11 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
             this.pem_max_line = PEM_MAX_LINE;
             this.lines_processed_before = 0;
             // The type is upper-cased, so "certificate" matches "-----BEGIN CERTIFICATE-----";
-            // Multiline lets ^ and $ match around the line's trailing newline.
-            this.beginS = new Regex("^-----BEGIN " + type.ToUpper() + "-----$",
+            // Multiline lets ^ and $ match around the line's trailing newline, and \r? the CR
+            // of a CRLF line ending.
+            this.beginS = new Regex("^-----BEGIN " + type.ToUpper() + "-----\r?$",
                 RegexOptions.Multiline);
-            this.endS = new Regex("^-----END " + type.ToUpper() + "-----$",
+            this.endS = new Regex("^-----END " + type.ToUpper() + "-----\r?$",
                 RegexOptions.Multiline);
             this.unbufferedStream = reader;
             this.stream = new BufferedStream(this.unbufferedStream, 8096);

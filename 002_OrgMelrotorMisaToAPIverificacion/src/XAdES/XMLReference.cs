@@ -35,7 +35,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
 
         /// <summary>
         /// True when the digest of the referenced data is the signed one. An unknown transform,
-        /// or a URI outside this document, fails.
+        /// a URI outside this document, or one naming nothing, fails.
         /// </summary>
         public bool check()
         {
@@ -48,6 +48,9 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
             {
                 uriOK = uri.Value.Substring(1);
                 data = new XMLOutputTransform(doc.SelectNodes(XMLUtilities.getIdXPath(uriOK, true)));
+                // An id that names no element fails.
+                if (data.getNodeList().Count == 0)
+                    return false;
             }
             else
                 return false;
