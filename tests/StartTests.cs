@@ -92,14 +92,23 @@ namespace Org.Melrotor.MisaTo.Tests
         {
             ProgramRun run = new ProgramRun();
             Assert.Equal(1, run.Run("silent"));
+            Assert.False(File.Exists(Path.Combine(run.Home, "MisaTo.log")));
             string log = Path.Combine(run.Home, "logs", "misato.log");
             XmlDocument doc = new XmlDocument();
             doc.Load(run.GlobalXml);
             doc.SelectSingleNode("/settings/gconfig/enabledLOG").InnerText = "True";
             doc.SelectSingleNode("/settings/gconfig/PathLOG").InnerText = log;
             doc.Save(run.GlobalXml);
+            // A plugin folder that the registry names holds a file that is no assembly.
+            string plugins = Path.Combine(run.Home, "plugins");
+            Directory.CreateDirectory(plugins);
+            File.WriteAllText(Path.Combine(plugins, "broken.dll"), "not an assembly");
+            string key = Path.Combine(run.Home, "registry", "LocalMachine", "software", "melrotor systems", "misato", "plugins", "broken");
+            Directory.CreateDirectory(key);
+            File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"Path\" type=\"string\">" + plugins + "</value></values>");
+            run.Environment["MONO_REGISTRY_PATH"] = Path.Combine(run.Home, "registry");
             Assert.Equal(1, run.Run("silent"));
-            Assert.Contains("plugin sign loaded from", File.ReadAllText(log));
+            Assert.Contains("broken.dll", File.ReadAllText(log));
         }
 
         [Fact]

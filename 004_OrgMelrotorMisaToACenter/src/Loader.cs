@@ -21,7 +21,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         }
 
         /// <summary>
-        /// Each plugin loaded is logged; external marks the folders named by the registry.
+        /// external marks the folders named by the registry. A plugin that fails to load is logged.
         /// </summary>
         public static void LoadPlugins(List<string> dirs, MainSuite suite, bool external)
         {
@@ -56,7 +56,6 @@ namespace Org.Melrotor.MisaTo.ACenter
                                 PluginConnect.PluginInfo info = new PluginConnect.PluginInfo();
                                 info.plugin = p;
                                 plugins.Add(name, info);
-                                LogReg.Log(DateTime.Now.ToString() + " : plugin " + name + " loaded from " + file + (external ? " (registry)" : ""));
                             }
                         }
                         catch (Exception e)

@@ -261,7 +261,7 @@ namespace Org.Melrotor.MisaTo.ACenter
                         file = client.DownloadString(address);
                     List<string[]> newer = NewerVersions(file);
                     if (newer.Count > 0)
-                        this.BeginInvoke(new MethodInvoker(() => tellUpdate(newer[0])));
+                        this.BeginInvoke(new MethodInvoker(delegate { tellUpdate(newer[0]); }));
                 }
                 catch (Exception e)
                 {

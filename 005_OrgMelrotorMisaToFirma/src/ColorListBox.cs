@@ -17,13 +17,13 @@ namespace Org.Melrotor.MisaTo.Firma
         public List<Color> ColorCollection
         {
             get { return colors; }
-            set { colors = value ?? new List<Color>(); }
+            set { colors = value != null ? value : new List<Color>(); }
         }
 
         public List<Color> ColorSelectedCollection
         {
             get { return selectedColors; }
-            set { selectedColors = value ?? new List<Color>(); }
+            set { selectedColors = value != null ? value : new List<Color>(); }
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)

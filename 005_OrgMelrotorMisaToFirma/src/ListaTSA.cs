@@ -148,8 +148,8 @@ namespace Org.Melrotor.MisaTo.Firma
 					TSAServerData configuredServer = tsaeditMode.getConfiguredServer();
 					if (configuredServer != null)
 					{
-						// A renamed server is stored under its new key. Dictionary.Add throws if
-						// that key is already in use.
+						// A renamed server is stored under its new key; the editor refuses a name
+						// that is already in use.
 						if (nombre.Equals(configuredServer.Nombre))
 						{
 							this.ServidoresByName[configuredServer.Nombre] = configuredServer;
@@ -183,7 +183,7 @@ namespace Org.Melrotor.MisaTo.Firma
 					TSAServerData configuredServer = tsaeditMode.getConfiguredServer();
 					if (configuredServer != null)
 					{
-						// Dictionary.Add throws ArgumentException if the name is already a key.
+						// The editor refuses a name that is already a key.
 						this.ServidoresByName.Add(configuredServer.Nombre, configuredServer);
 					}
 					this.FillList();

@@ -35,15 +35,15 @@ namespace Org.Melrotor.MisaTo.Firma
             owner = reference;
             utils.main = this;
 
-            Button btAdd = MakeButton("        select files", (s, e) => SelectFiles());
-            Button btRemove = MakeButton("       remove item", (s, e) => RemoveSelected());
-            Button btClear = MakeButton("      clear selection", (s, e) => { if (!running) { files.Clear(); Rebind(); } });
-            Button btOutput = MakeButton("       output folder", (s, e) => SelectOutputFolder());
+            Button btAdd = MakeButton("        select files", delegate { SelectFiles(); });
+            Button btRemove = MakeButton("       remove item", delegate { RemoveSelected(); });
+            Button btClear = MakeButton("      clear selection", delegate { if (!running) { files.Clear(); Rebind(); } });
+            Button btOutput = MakeButton("       output folder", delegate { SelectOutputFolder(); });
             btAction.Text = "Sign";
             btAction.Width = 160;
             btAction.Height = 32;
             btAction.Font = new Font(btAction.Font, FontStyle.Bold);
-            btAction.Click += (s, e) => StartAction();
+            btAction.Click += delegate { StartAction(); };
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.Dock = DockStyle.Bottom;
@@ -52,7 +52,7 @@ namespace Org.Melrotor.MisaTo.Firma
 
             lbCert.Dock = DockStyle.Top;
             lbCert.Height = 24;
-            Button btCert = MakeButton("Select a certificate to sign", (s, e) => ChooseCertificate());
+            Button btCert = MakeButton("Select a certificate to sign", delegate { ChooseCertificate(); });
             btCert.Dock = DockStyle.Top;
 
             grid.Dock = DockStyle.Fill;
@@ -71,10 +71,10 @@ namespace Org.Melrotor.MisaTo.Firma
             panelWork.Controls.Add(buttons);
 
             ToolStripMenuItem options = new ToolStripMenuItem("Options");
-            options.DropDownItems.Add(new ToolStripMenuItem("Timestamp server list", null, (s, e) => EditTSAList()));
+            options.DropDownItems.Add(new ToolStripMenuItem("Timestamp server list", null, delegate { EditTSAList(); }));
             miTsaChoice = new ToolStripMenuItem("Select a TimeStamp Server (TSA):");
             options.DropDownItems.Add(miTsaChoice);
-            options.DropDown.Opening += (s, e) => FillTsaChoice();
+            options.DropDown.Opening += delegate { FillTsaChoice(); };
             menuStrip1.Items.Add(options);
 
             Controls.Add(panelWork);
@@ -216,7 +216,7 @@ namespace Org.Melrotor.MisaTo.Firma
             foreach (TSAServerData tsa in group.getListaServidores(true).Values)
             {
                 TSAServerData target = tsa;
-                ToolStripMenuItem item = new ToolStripMenuItem(tsa.Nombre, null, (s, e) => { group.setStablishedTSA(target); Principal.Save(); });
+                ToolStripMenuItem item = new ToolStripMenuItem(tsa.Nombre, null, delegate { group.setStablishedTSA(target); Principal.Save(); });
                 item.Checked = chosen != null && chosen.uniq == tsa.uniq;
                 miTsaChoice.DropDownItems.Add(item);
             }
@@ -266,11 +266,11 @@ namespace Org.Melrotor.MisaTo.Firma
                 // background.
                 pinControl = Principal.pkcs11Control;
                 PKCS11_proxy.PKCS11Control.PinRequest ask = pinControl.askPin;
-                pinControl.askPin = (string token, out string pin) =>
+                pinControl.askPin = delegate(string token, out string pin)
                 {
                     string given = null;
                     bool ok = false;
-                    panelWork.Invoke(new MethodInvoker(() => ok = ask(token, out given)));
+                    panelWork.Invoke(new MethodInvoker(delegate { ok = ask(token, out given); }));
                     pin = given;
                     return ok;
                 };
@@ -296,30 +296,16 @@ namespace Org.Melrotor.MisaTo.Firma
             FileData fd = (FileData)files[index];
             status mapped = st == API_Firma.Crypto.status.FINISHED ? status.Ok : st == API_Firma.Crypto.status.ERROR ? status.Error
                 : st == API_Firma.Crypto.status.SIGNING ? status.Signing : st == API_Firma.Crypto.status.PROCESSING ? status.Processing : status.None;
-            panelWork.BeginInvoke(new MethodInvoker(() => fd.change_status(mapped, errorDetail)));
+            panelWork.BeginInvoke(new MethodInvoker(delegate { fd.change_status(mapped, errorDetail); }));
         }
 
         private bool AskPassword(out string pass, string filename)
         {
             string answer = null;
-            panelWork.Invoke(new MethodInvoker(() =>
-            {
-                using (Form prompt = new Form())
-                {
-                    prompt.Text = filename;
-                    prompt.ClientSize = new Size(320, 100);
-                    prompt.StartPosition = FormStartPosition.CenterParent;
-                    Label label = new Label() { Text = Lang.getString("Please. Type the password of PDF file:\n"), Left = 10, Top = 10, Width = 300 };
-                    TextBox box = new TextBox() { UseSystemPasswordChar = true, Left = 10, Top = 35, Width = 300 };
-                    Button ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Left = 230, Top = 65 };
-                    prompt.Controls.AddRange(new Control[] { label, box, ok });
-                    prompt.AcceptButton = ok;
-                    if (prompt.ShowDialog(owner) == DialogResult.OK)
-                        answer = box.Text;
-                }
-            }));
+            bool ok = false;
+            panelWork.Invoke(new MethodInvoker(delegate { ok = PKCS11_proxy.PKCS11Control.AskSecret(owner, filename, Lang.getString("Please. Type the password of PDF file:\n"), out answer); }));
             pass = answer;
-            return answer != null;
+            return ok;
         }
 
         private object ProcessAll(object param)

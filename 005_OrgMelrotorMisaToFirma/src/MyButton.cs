@@ -11,10 +11,27 @@ namespace Org.Melrotor.MisaTo.Firma
     public class MyButton : Button
     {
         private Image image1;
+        private Image image2;
+        private Image image3;
+        private Image image4;
 
-        public Image BackgroundImage2 { get; set; }
-        public Image BackgroundImage3 { get; set; }
-        public Image BackgroundImage4 { get; set; }
+        public Image BackgroundImage2
+        {
+            get { return image2; }
+            set { image2 = value; }
+        }
+
+        public Image BackgroundImage3
+        {
+            get { return image3; }
+            set { image3 = value; }
+        }
+
+        public Image BackgroundImage4
+        {
+            get { return image4; }
+            set { image4 = value; }
+        }
 
         public override Image BackgroundImage
         {
@@ -35,7 +52,7 @@ namespace Org.Melrotor.MisaTo.Firma
 
         private void Show(Image image)
         {
-            base.BackgroundImage = image ?? image1;
+            base.BackgroundImage = image != null ? image : image1;
         }
 
         protected override void OnMouseEnter(EventArgs e)

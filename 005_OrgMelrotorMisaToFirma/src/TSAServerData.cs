@@ -107,8 +107,8 @@ namespace Org.Melrotor.MisaTo.Firma
             /// </summary>
             public TSAServerData getStablishedTSA()
             {
-                TSAServerData found = servidores.Find(s => s.uniq == elegido);
-                return found ?? servidores.Find(s => s.uniq == SystemTSA.getDefaultUUID());
+                TSAServerData found = servidores.Find(delegate(TSAServerData s) { return s.uniq == elegido; });
+                return found != null ? found : servidores.Find(delegate(TSAServerData s) { return s.uniq == SystemTSA.getDefaultUUID(); });
             }
 
             /// <summary>
@@ -119,10 +119,10 @@ namespace Org.Melrotor.MisaTo.Firma
             {
                 if (servidores == null)
                     servidores = new List<TSAServerData>();
-                servidores.RemoveAll(s => s == null || s.DeSistema);
+                servidores.RemoveAll(delegate(TSAServerData s) { return s == null || s.DeSistema; });
                 foreach (TSAServerData s in SystemTSA.listaSystemTSA)
                     servidores.Add(s.Clone());
-                if (!servidores.Exists(s => s.uniq == elegido))
+                if (!servidores.Exists(delegate(TSAServerData s) { return s.uniq == elegido; }))
                     elegido = SystemTSA.getDefaultUUID();
             }
 

@@ -21,7 +21,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         public static string getSimpleName(string dn)
         {
             X509Name name = new X509Name(dn);
-            var cn = name.GetValueList(X509Name.CN);
+            System.Collections.Generic.IList<string> cn = name.GetValueList(X509Name.CN);
             return cn.Count > 0 ? cn[cn.Count - 1] : dn;
         }
 

@@ -42,8 +42,8 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
         /// </summary>
         public ResultDetailed DoSignatureToFile(SignConfig sign, DataToSign data)
         {
-            return SignatureEngine.DoDetachedToFile(sign, data, () => SignatureEngine.CheckChainFlags(sign, true),
-                (DataToSign input, out ResultDetailed result) =>
+            return SignatureEngine.DoDetachedToFile(sign, data, delegate { SignatureEngine.CheckChainFlags(sign, true); },
+                delegate(DataToSign input, out ResultDetailed result)
                 {
                     CmsSignedData csd = DoSignatureToCms(sign, input, out result, false);
                     return (ResultDetailed.Result)result == ResultDetailed.Result.FAIL ? null : csd.GetEncoded();
@@ -157,7 +157,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
         private ISignatureFactory GetSignatureFactory(ManageCert mgr, DigestAlgorithm alg)
         {
             if (mgr.token != null)
-                return (pkcs11Control ?? mgr.token.control).GetSignatureFactory(mgr.token, alg.name);
+                return (pkcs11Control != null ? pkcs11Control : mgr.token.control).GetSignatureFactory(mgr.token, alg.name);
             AsymmetricKeyParameter key = mgr.GetPrivateKey();
             if (key == null)
                 return null;

@@ -25,7 +25,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
         public ResultDetailed DoSignatureToFile(SignConfig sign, DataToSign data)
         {
             return SignatureEngine.DoDetachedToFile(sign, data, null,
-                (DataToSign input, out ResultDetailed result) =>
+                delegate(DataToSign input, out ResultDetailed result)
                 {
                     TimeStampResponse tsr = DoSignatureToTSR(sign, input, out result);
                     return tsr == null ? null : tsr.GetEncoded();
@@ -60,7 +60,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 TimeStampResponse resp = new TimeStampResponse(Post(tc, req.GetEncoded()));
                 resp.Validate(req);
                 if (resp.TimeStampToken == null)
-                    throw new TspException(resp.GetStatusString() ?? "TSA refused the request");
+                    throw new TspException(resp.GetStatusString() != null ? resp.GetStatusString() : "TSA refused the request");
                 result = ResultDetailed.Result.OK;
                 return resp;
             }

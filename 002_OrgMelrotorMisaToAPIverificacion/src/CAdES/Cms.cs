@@ -92,7 +92,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.CAdES
         /// </summary>
         private void setup(CmsSigner signer, List<X509Certificate> certs, byte[] content)
         {
-            X509Certificate cert = certs.Find(c => signer.sig.SignerID.Match(c));
+            X509Certificate cert = certs.Find(delegate(X509Certificate c) { return signer.sig.SignerID.Match(c); });
             if (cert == null)
             {
                 signer.match.error = SignMatch.Error.CERTIFICATE_NOT_FOUND;

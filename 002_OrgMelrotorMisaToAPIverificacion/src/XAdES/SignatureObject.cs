@@ -75,9 +75,9 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
                 "descendant-or-self::node() | descendant-or-self::*/@* | descendant-or-self::*/namespace::*"))).getBuffer();
             string method = signedInfo.SelectSingleNode("ds:SignatureMethod/@Algorithm", nsMgr).Value;
             byte[] value = Convert.FromBase64String(node.SelectSingleNode("ds:SignatureValue", nsMgr).InnerText);
-            X509Certificate cert = certificates.Find(c => verify(c, method, signed, value));
+            X509Certificate cert = certificates.Find(delegate(X509Certificate c) { return verify(c, method, signed, value); });
             signer = new XAdESSigner(this);
-            signer.updateCertificate(cert ?? (certificates.Count > 0 ? certificates[0] : null), certificates);
+            signer.updateCertificate(cert != null ? cert : (certificates.Count > 0 ? certificates[0] : null), certificates);
             XMLReference first = references.Count > 0 ? references[0] : null;
             signer.SetMatch(cert != null, referencesOK,
                 first == null ? null : XMLDigest.createDigest(first.digestMethod, first.digestValue),

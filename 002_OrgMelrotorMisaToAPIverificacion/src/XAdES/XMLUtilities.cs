@@ -7,7 +7,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
     {
         public static XmlDocument getXmlDocument(XmlNode node)
         {
-            return node as XmlDocument ?? node.OwnerDocument;
+            return node is XmlDocument ? (XmlDocument)node : node.OwnerDocument;
         }
 
         /// <summary>

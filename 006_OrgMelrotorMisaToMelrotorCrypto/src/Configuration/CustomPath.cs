@@ -74,7 +74,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
                     best = prefix + full.Substring(baseFolder.Length).TrimStart(Path.DirectorySeparatorChar);
                 }
             }
-            return best ?? path;
+            return best != null ? best : path;
         }
 
         /// <summary>

@@ -13,8 +13,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
     /// <summary>
     /// Keeps a settings class in one XML file of its own, set per settings object with
     /// SetConfigutarionPath. Each setting is an element; objects of [CustomSerializable] classes
-    /// are written field by field (private ones too, base classes included), lists and
-    /// dictionaries item by item. A value whose class differs from the declared one carries its
+    /// are written field by field (private ones too, base classes included), lists item by item. A value whose class differs from the declared one carries its
     /// type name, looked up in the assemblies given with SetConfigutarionAssemblies.
     /// </summary>
     public class CustomXmlSettingsProvider : SettingsProvider
@@ -22,7 +21,13 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
         private const string PathKey = "CustomXmlSettingsProvider.path";
         private const string AssembliesKey = "CustomXmlSettingsProvider.assemblies";
 
-        public override string ApplicationName { get; set; }
+        private string applicationName;
+
+        public override string ApplicationName
+        {
+            get { return applicationName; }
+            set { applicationName = value; }
+        }
 
         public override void Initialize(string name, NameValueCollection config)
         {
@@ -89,7 +94,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
 
         private static bool IsSimple(Type type)
         {
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime);
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal);
         }
 
         private static IEnumerable<FieldInfo> SerializableFields(Type type)
@@ -102,8 +107,6 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
 
         private static Type ItemType(Type listType)
         {
-            if (listType.IsArray)
-                return listType.GetElementType();
             return listType.IsGenericType ? listType.GetGenericArguments()[0] : typeof(object);
         }
 
@@ -120,28 +123,9 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
             XmlDocument doc = element.OwnerDocument;
             if (IsSimple(type))
             {
-                string text = type == typeof(DateTime) ? ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
+                string text = Convert.ToString(value, CultureInfo.InvariantCulture);
                 if (text.Length > 0)
                     element.InnerText = text;
-            }
-            else if (type == typeof(byte[]))
-            {
-                element.InnerText = Convert.ToBase64String((byte[])value);
-            }
-            else if (value is IDictionary)
-            {
-                Type[] args = type.IsGenericType ? type.GetGenericArguments() : new Type[] { typeof(object), typeof(object) };
-                foreach (DictionaryEntry entry in (IDictionary)value)
-                {
-                    XmlElement item = doc.CreateElement("entry");
-                    XmlElement key = doc.CreateElement("key");
-                    XmlElement val = doc.CreateElement("value");
-                    WriteValue(key, entry.Key, args[0]);
-                    WriteValue(val, entry.Value, args[1]);
-                    item.AppendChild(key);
-                    item.AppendChild(val);
-                    element.AppendChild(item);
-                }
             }
             else if (value is IList)
             {
@@ -186,28 +170,10 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
                 type = FindType(element.GetAttribute("type"), context);
             if (type.IsEnum)
                 return Enum.Parse(type, element.InnerText);
-            if (type == typeof(DateTime))
-                return DateTime.Parse(element.InnerText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             if (IsSimple(type))
                 return Convert.ChangeType(element.InnerText, type, CultureInfo.InvariantCulture);
-            if (type == typeof(byte[]))
-                return Convert.FromBase64String(element.InnerText);
-            if (type.IsArray)
-            {
-                List<XmlElement> items = ChildElements(element);
-                Array array = Array.CreateInstance(type.GetElementType(), items.Count);
-                for (int i = 0; i < items.Count; i++)
-                    array.SetValue(ReadValue(items[i], type.GetElementType(), context), i);
-                return array;
-            }
             object result = Activator.CreateInstance(type, true);
-            if (result is IDictionary)
-            {
-                Type[] args = type.IsGenericType ? type.GetGenericArguments() : new Type[] { typeof(object), typeof(object) };
-                foreach (XmlElement item in ChildElements(element))
-                    ((IDictionary)result)[ReadValue(item["key"], args[0], context)] = ReadValue(item["value"], args[1], context);
-            }
-            else if (result is IList)
+            if (result is IList)
             {
                 foreach (XmlElement item in ChildElements(element))
                     ((IList)result).Add(ReadValue(item, ItemType(type), context));

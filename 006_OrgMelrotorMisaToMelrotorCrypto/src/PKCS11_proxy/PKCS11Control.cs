@@ -236,23 +236,31 @@ namespace Org.Melrotor.MisaTo.PKCS11_proxy
 
         private static bool AskPinDialog(string tokenLabel, out string pin)
         {
-            pin = null;
+            return AskSecret(null, Lang.getString("MisaTo - PIN request"), Lang.getString("Enter your smart card PIN:") + " " + tokenLabel, out pin);
+        }
+
+        /// <summary>
+        /// Asks for a PIN or a password, hidden as it is typed; false when it is cancelled.
+        /// </summary>
+        public static bool AskSecret(IWin32Window owner, string title, string text, out string secret)
+        {
+            secret = null;
             using (Form prompt = new Form())
             {
-                prompt.Text = Lang.getString("MisaTo - PIN request");
+                prompt.Text = title;
                 prompt.ClientSize = new System.Drawing.Size(320, 100);
-                prompt.StartPosition = FormStartPosition.CenterScreen;
+                prompt.StartPosition = owner == null ? FormStartPosition.CenterScreen : FormStartPosition.CenterParent;
                 prompt.FormBorderStyle = FormBorderStyle.FixedDialog;
-                Label label = new Label() { Text = Lang.getString("Enter your smart card PIN:") + " " + tokenLabel, Left = 10, Top = 10, Width = 300 };
+                Label label = new Label() { Text = text, Left = 10, Top = 10, Width = 300 };
                 TextBox box = new TextBox() { UseSystemPasswordChar = true, Left = 10, Top = 35, Width = 300 };
                 Button ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Left = 150, Top = 65 };
                 Button cancel = new Button() { Text = Lang.getString("Cancel"), DialogResult = DialogResult.Cancel, Left = 235, Top = 65 };
                 prompt.Controls.AddRange(new Control[] { label, box, ok, cancel });
                 prompt.AcceptButton = ok;
                 prompt.CancelButton = cancel;
-                if (prompt.ShowDialog() != DialogResult.OK)
+                if (prompt.ShowDialog(owner) != DialogResult.OK)
                     return false;
-                pin = box.Text;
+                secret = box.Text;
                 return true;
             }
         }

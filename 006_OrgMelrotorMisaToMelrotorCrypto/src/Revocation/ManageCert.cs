@@ -121,13 +121,6 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
             return certificate == null ? null : certificate.certificate;
         }
 
-        public X509Certificate2 GetCertificateMS()
-        {
-            if (certificateMS == null && certificate != null)
-                certificateMS = CryptoUtils.X509_BC2MS(certificate.certificate);
-            return certificateMS;
-        }
-
         /// <summary>
         /// The signing key, or null when the certificate has none here.
         /// </summary>
@@ -207,13 +200,13 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
             X509Certificate current = certificate.certificate;
             while (!IsSelfSigned(current) && chain.Count < 16)
             {
-                X509Certificate issuer = pool.Find(c => c.SubjectDN.Equivalent(current.IssuerDN) && Verifies(current, c));
-                if (issuer == null || chain.Exists(ci => ci.certificate.Equals(issuer)))
+                X509Certificate issuer = pool.Find(delegate(X509Certificate c) { return c.SubjectDN.Equivalent(current.IssuerDN) && Verifies(current, c); });
+                if (issuer == null || chain.Exists(delegate(CertificateInfo ci) { return ci.certificate.Equals(issuer); }))
                     break;
                 chain.Add(new CertificateInfo(issuer));
                 current = issuer;
             }
-            rootTrusted = roots.Exists(r => r.Equals(current));
+            rootTrusted = roots.Exists(delegate(X509Certificate r) { return r.Equals(current); });
             revocationDone = false;
         }
 
@@ -232,7 +225,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         public X509Certificate[] GetSimpleChain()
         {
             EnsureChain();
-            return chain.ConvertAll(ci => ci.certificate).ToArray();
+            return chain.ConvertAll(delegate(CertificateInfo ci) { return ci.certificate; }).ToArray();
         }
 
         /// <summary>
@@ -254,7 +247,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         {
             EnsureChain();
             _ChainFlagsEnum flags = 0;
-            DateTime time = timeReference ?? DateTime.Now;
+            DateTime time = timeReference.HasValue ? timeReference.Value : DateTime.Now;
             for (int i = 0; i < chain.Count; i++)
             {
                 X509Certificate c = chain[i].certificate;
@@ -290,7 +283,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         public static string GetChainMessage(_ChainFlagsEnum flags)
         {
             StringBuilder sb = new StringBuilder();
-            Action<_ChainFlagsEnum, string> add = (f, text) =>
+            Action<_ChainFlagsEnum, string> add = delegate(_ChainFlagsEnum f, string text)
             {
                 if ((flags & f) != 0)
                     sb.AppendLine(Lang.getString(text));
@@ -318,7 +311,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
         {
             EnsureChain();
             revocationFlags = 0;
-            DateTime time = timeReference ?? DateTime.Now;
+            DateTime time = timeReference.HasValue ? timeReference.Value : DateTime.Now;
             for (int i = 0; i < chain.Count; i++)
             {
                 CertificateInfo ci = chain[i];
@@ -386,7 +379,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Revocation
             if (attr == null)
                 return false;
             RevocationValues values = RevocationValues.GetInstance(attr.AttrValues[0]);
-            DateTime time = timeReference ?? DateTime.Now;
+            DateTime time = timeReference.HasValue ? timeReference.Value : DateTime.Now;
             revocationFlags = 0;
             for (int i = 0; i + 1 < chain.Count; i++)
             {
