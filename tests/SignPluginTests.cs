@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using Org.Melrotor.MisaTo.Firma;
 using Org.Melrotor.MisaTo.MelrotorCrypto;
 using Org.Melrotor.MisaTo.PluginBase.Delegates;
@@ -70,6 +71,14 @@ namespace Org.Melrotor.MisaTo.Tests
         private static Control Find(Control parent, string name)
         {
             return parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// The control of the type named by its catalog key.
+        /// </summary>
+        internal static T Named<T>(Control parent, string name) where T : Control
+        {
+            return parent.Controls.Find(name, true).OfType<T>().First();
         }
 
         /// <summary>
@@ -182,6 +191,35 @@ namespace Org.Melrotor.MisaTo.Tests
             string tsr = Path.Combine(work, "out", "notes_timestamped.txt.tsr");
             string output;
             Assert.True(TestPki.Tool("openssl", "ts -verify -data \"" + txt + "\" -in \"" + tsr + "\" -CAfile ca.crt", out output) == 0, output);
+        }
+
+        [Fact]
+        public void AdvancedOptionsAreSavedInFirmaXml()
+        {
+            AdvancedOptions dialog = new AdvancedOptions();
+            Named<RadioButton>(dialog, "Electronic Signatures with certificate and revocation values.\n( Profile -XL; e.g. CAdES-XL )").Checked = true;
+            Named<CheckBox>(dialog, "Add TimeStamp to Electronic Signatures.").Checked = true;
+            Named<RadioButton>(dialog, "PDF Signatures with certificate and revocation values. ( PAdES-XL )").Checked = true;
+            Named<RadioButton>(dialog, "Last Page of PDF").Checked = true;
+            Named<ComboBox>(dialog, "Position").SelectedIndex = 5;
+            Named<TextBox>(dialog, "Insert PDF Reason :").Text = "Approved";
+            Named<CheckBox>(dialog, "Only use Not Revoked certificates").Checked = false;
+            Named<NumericUpDown>(dialog, "timeCache").Value = 7;
+            Named<RadioButton>(dialog, "Folder Mode").Checked = true;
+            Click(Named<Button>(dialog, "Accept"));
+
+            XmlDocument firma = new XmlDocument();
+            firma.Load(Path.Combine(work, "config", "firma.xml"));
+            System.Func<string, string> value = delegate(string path) { return firma.SelectSingleNode("/settings/" + path).InnerText; };
+            Assert.Equal("CAdES_XL", value("signConfig/cmstype"));
+            Assert.Equal("True", value("signConfig/timeStampConfig/useTS"));
+            Assert.Equal("LTV", value("signConfig/pdfConfig/Type"));
+            Assert.Equal("LAST", value("signConfig/pdfConfig/Page"));
+            Assert.Equal("RIGHT_UP", value("signConfig/pdfConfig/Position"));
+            Assert.Equal("Approved", value("signConfig/pdfConfig/reason"));
+            Assert.Equal("False", value("signConfig/certConfig/cancelIfCertRevoked"));
+            Assert.Equal("7", value("firmaConfiguration/_timeCache"));
+            Assert.Equal("3", value("signConfig/genericConfig/modoDeSalida/_iModeExpression"));
         }
 
         [Fact]

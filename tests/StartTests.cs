@@ -33,6 +33,25 @@ namespace Org.Melrotor.MisaTo.Tests
         }
 
         [Fact]
+        public void GlobalOptionsAreSavedInGlobalXml()
+        {
+            string xml = Path.Combine(new ProgramRun().Home, "global.xml");
+            CustomXmlSettingsProvider.SetConfigutarionPath(ACenter.Program.settings, xml);
+            ACenter.Program.settings.gconfig = new MelrotorCrypto.Configuration.Options.GlobalConfig(true);
+            ACenter.GlobalOptions dialog = new ACenter.GlobalOptions();
+            SignPluginTests.Named<System.Windows.Forms.CheckBox>(dialog, "Enable log dump into configured file").Checked = true;
+            SignPluginTests.Named<System.Windows.Forms.TextBox>(dialog, "Log path configuration:").Text = "/tmp/misato.log";
+            SignPluginTests.Named<System.Windows.Forms.CheckBox>(dialog, "Enable Pkcs11 functionality to use smart card certificates").Checked = true;
+            SignPluginTests.Named<System.Windows.Forms.ListBox>(dialog, "libreriasP11").Items.Add("/usr/lib/softhsm/libsofthsm2.so");
+            SignPluginTests.Click(SignPluginTests.Named<System.Windows.Forms.Button>(dialog, "Accept"));
+
+            Assert.Equal("True", Read(xml, "enabledLOG"));
+            Assert.Equal("/tmp/misato.log", Read(xml, "PathLOG"));
+            Assert.Equal("True", Read(xml, "enabledP11"));
+            Assert.Equal("/usr/lib/softhsm/libsofthsm2.so", Read(xml, "libreriasP11/item"));
+        }
+
+        [Fact]
         public void LanguageArgumentIsSaved()
         {
             ProgramRun run = new ProgramRun();

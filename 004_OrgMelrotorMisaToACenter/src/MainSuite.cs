@@ -117,6 +117,13 @@ namespace Org.Melrotor.MisaTo.ACenter
                 b.info.button.Click += delegate { showPlugin(target); };
                 this.panelButtons.Controls.Add(b.info.button);
             }
+            LinkLabel options = new LinkLabel() { Name = "Global options", Text = "Global options", AutoSize = true };
+            options.LinkClicked += delegate
+            {
+                using (GlobalOptions dialog = new GlobalOptions())
+                    dialog.ShowDialog(this);
+            };
+            this.panelButtons.Controls.Add(options);
             Lang.changeFormLang(this);
             // The theme plugin's image closes the column of buttons, its news below it.
             if (Program.themeImage != null)

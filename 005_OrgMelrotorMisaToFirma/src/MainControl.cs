@@ -72,6 +72,11 @@ namespace Org.Melrotor.MisaTo.Firma
 
             ToolStripMenuItem options = new ToolStripMenuItem("Options");
             options.DropDownItems.Add(new ToolStripMenuItem("Timestamp server list", null, delegate { EditTSAList(); }));
+            options.DropDownItems.Add(new ToolStripMenuItem("Advanced options", null, delegate
+            {
+                using (AdvancedOptions dialog = new AdvancedOptions())
+                    dialog.ShowDialog(owner);
+            }));
             miTsaChoice = new ToolStripMenuItem("Select a TimeStamp Server (TSA):");
             options.DropDownItems.Add(miTsaChoice);
             options.DropDown.Opening += delegate { FillTsaChoice(); };
