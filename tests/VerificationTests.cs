@@ -39,6 +39,46 @@ namespace Org.Melrotor.MisaTo.Tests
             return new Cms(new CmsSignedData(signature), new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.CADES), null);
         }
 
+        private List<SignatureObject> ReadXml(XmlDocument doc)
+        {
+            return new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES)).signatures;
+        }
+
+        /// <summary>
+        /// The signature of the good signer over the reference, made by .NET's SignedXml.
+        /// </summary>
+        private static XmlElement SignWithSignedXml(XmlDocument doc, Reference reference)
+        {
+            X509Certificate2 cert = TestPki.Certificate("good");
+            SignedXml signed = new SignedXml(doc) { SigningKey = cert.PrivateKey };
+            signed.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
+            reference.DigestMethod = SignedXml.XmlDsigSHA256Url;
+            signed.AddReference(reference);
+            signed.KeyInfo = new KeyInfo();
+            signed.KeyInfo.AddClause(new KeyInfoX509Data(cert));
+            signed.ComputeSignature();
+            return signed.GetXml();
+        }
+
+        /// <summary>
+        /// The invoice signed by xmlsec1 with the good signer: the content, then a signature with
+        /// one reference to uri through the transforms given.
+        /// </summary>
+        private XmlDocument SignWithXmlsec(string content, string uri, string transforms, string options)
+        {
+            string template = Path.Combine(work, "template.xml"), signedPath = Path.Combine(work, "signed.xml");
+            File.WriteAllText(template, "<invoice xmlns:m=\"urn:misato\">" + content
+                + "<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"><ds:SignedInfo><ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"/>"
+                + "<ds:SignatureMethod Algorithm=\"http://www.w3.org/2001/04/xmldsig-more#rsa-sha256\"/><ds:Reference URI=\"" + uri + "\"><ds:Transforms>" + transforms + "</ds:Transforms>"
+                + "<ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue/></ds:Reference></ds:SignedInfo><ds:SignatureValue/>"
+                + "<ds:KeyInfo><ds:X509Data><ds:X509Certificate/></ds:X509Data></ds:KeyInfo></ds:Signature></invoice>");
+            string output;
+            Assert.True(TestPki.Tool("xmlsec1", "--sign --privkey-pem good.key,good.crt " + options + "--output \"" + signedPath + "\" \"" + template + "\"", out output) == 0, output);
+            XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
+            doc.Load(signedPath);
+            return doc;
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -128,24 +168,16 @@ namespace Org.Melrotor.MisaTo.Tests
         [InlineData("amount", false)]
         public void EnvelopedXmlSignatureIsCheckedThroughItsTransforms(string changed, bool valid)
         {
-            X509Certificate2 cert = TestPki.Certificate("good");
             XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
             doc.LoadXml("<invoice xmlns:m=\"urn:misato\">\n  <amount>100</amount>\n  <!-- comment -->\n  <m:notes>free text</m:notes>\n</invoice>");
-            SignedXml signed = new SignedXml(doc) { SigningKey = cert.PrivateKey };
-            signed.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
-            Reference reference = new Reference("") { DigestMethod = SignedXml.XmlDsigSHA256Url };
+            Reference reference = new Reference("");
             reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
             reference.AddTransform(new XmlDsigExcC14NTransform());
-            signed.AddReference(reference);
-            signed.KeyInfo = new KeyInfo();
-            signed.KeyInfo.AddClause(new KeyInfoX509Data(cert));
-            signed.ComputeSignature();
-            doc.DocumentElement.AppendChild(doc.ImportNode(signed.GetXml(), true));
+            doc.DocumentElement.AppendChild(doc.ImportNode(SignWithSignedXml(doc, reference), true));
             if (changed != null)
                 doc.DocumentElement.SelectSingleNode(changed == "comment" ? "comment()" : changed).InnerText = "changed";
 
-            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
-            XAdESSigner signer = file.signatures[0].signer;
+            XAdESSigner signer = ReadXml(doc)[0].signer;
             Assert.Equal("CN=Good Signer", signer.getSignerSubjectDN().Split(',')[0]);
             Assert.Equal(2, signer.getMGCert().GetSimpleChain().Length);
             Assert.True(signer.getMatch().matchAttributes);
@@ -161,25 +193,16 @@ namespace Org.Melrotor.MisaTo.Tests
         [InlineData("amount", false)]
         public void XPathFilterOfAnXmlSignatureKeepsOnlyTheNodesItSelects(string changed, bool valid)
         {
-            string template = Path.Combine(work, "template.xml"), signedPath = Path.Combine(work, "signed.xml");
-            File.WriteAllText(template, "<invoice xmlns:m=\"urn:misato\">\n  <amount>100</amount>\n  <m:notes>free text</m:notes>\n"
-                + "<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"><ds:SignedInfo><ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"/>"
-                + "<ds:SignatureMethod Algorithm=\"http://www.w3.org/2001/04/xmldsig-more#rsa-sha256\"/><ds:Reference URI=\"\"><ds:Transforms>"
-                + "<ds:Transform Algorithm=\"http://www.w3.org/TR/1999/REC-xpath-19991116\"><ds:XPath xmlns:m=\"urn:misato\">not(ancestor-or-self::m:notes) and "
-                + "count(ancestor-or-self::ds:Signature | here()/ancestor::ds:Signature[1]) &gt; count(ancestor-or-self::ds:Signature)</ds:XPath></ds:Transform></ds:Transforms>"
-                + "<ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue/></ds:Reference></ds:SignedInfo><ds:SignatureValue/>"
-                + "<ds:KeyInfo><ds:X509Data><ds:X509Certificate/></ds:X509Data></ds:KeyInfo></ds:Signature></invoice>");
-            string output;
-            Assert.True(TestPki.Tool("xmlsec1", "--sign --privkey-pem good.key,good.crt --output \"" + signedPath + "\" \"" + template + "\"", out output) == 0, output);
-            XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
-            doc.Load(signedPath);
+            XmlDocument doc = SignWithXmlsec("\n  <amount>100</amount>\n  <m:notes>free text</m:notes>\n", "",
+                "<ds:Transform Algorithm=\"http://www.w3.org/TR/1999/REC-xpath-19991116\"><ds:XPath xmlns:m=\"urn:misato\">not(ancestor-or-self::m:notes) and "
+                + "count(ancestor-or-self::ds:Signature | here()/ancestor::ds:Signature[1]) &gt; count(ancestor-or-self::ds:Signature)</ds:XPath></ds:Transform>", "");
             XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("m", "urn:misato");
             doc.DocumentElement.SelectSingleNode(changed, ns).InnerText = "changed";
 
-            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
-            Assert.True(file.signatures[0].signer.getMatch().matchAttributes);
-            Assert.Equal(valid, file.signatures[0].signer.getMatch().matchData);
+            XAdESSigner signer = ReadXml(doc)[0].signer;
+            Assert.True(signer.getMatch().matchAttributes);
+            Assert.Equal(valid, signer.getMatch().matchData);
         }
 
         /// <summary>
@@ -189,25 +212,18 @@ namespace Org.Melrotor.MisaTo.Tests
         [Fact]
         public void ReferenceNamingNothingFailsOnlyItsSignature()
         {
-            X509Certificate2 cert = TestPki.Certificate("good");
             XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
             doc.LoadXml("<invoice><amount Id=\"a1\">100</amount></invoice>");
-            SignedXml signed = new SignedXml(doc) { SigningKey = cert.PrivateKey };
-            signed.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
-            signed.AddReference(new Reference("#a1") { DigestMethod = SignedXml.XmlDsigSHA256Url });
-            signed.KeyInfo = new KeyInfo();
-            signed.KeyInfo.AddClause(new KeyInfoX509Data(cert));
-            signed.ComputeSignature();
-            XmlElement signature = signed.GetXml();
+            XmlElement signature = SignWithSignedXml(doc, new Reference("#a1"));
             doc.DocumentElement.AppendChild(doc.ImportNode(signature, true));
             XmlDocumentFragment other = doc.CreateDocumentFragment();
             other.InnerXml = signature.OuterXml.Replace("URI=\"#a1\"", "URI=\"#missing\"");
             doc.DocumentElement.AppendChild(other);
 
-            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
-            Assert.Equal(2, file.signatures.Count);
-            Assert.True(file.signatures[0].signer.getMatch().matchData);
-            Assert.False(file.signatures[1].signer.getMatch().matchData);
+            List<SignatureObject> signatures = ReadXml(doc);
+            Assert.Equal(2, signatures.Count);
+            Assert.True(signatures[0].signer.getMatch().matchData);
+            Assert.False(signatures[1].signer.getMatch().matchData);
         }
 
         /// <summary>
@@ -219,22 +235,13 @@ namespace Org.Melrotor.MisaTo.Tests
         [InlineData(true)]
         public void InclusiveNamespacesPrefixListKeepsAnInheritedNamespace(bool tampered)
         {
-            string template = Path.Combine(work, "template.xml"), signedPath = Path.Combine(work, "signed.xml");
-            File.WriteAllText(template, "<invoice xmlns:m=\"urn:misato\"><data Id=\"d1\"><kind>m:order</kind></data>"
-                + "<ds:Signature xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\"><ds:SignedInfo><ds:CanonicalizationMethod Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"/>"
-                + "<ds:SignatureMethod Algorithm=\"http://www.w3.org/2001/04/xmldsig-more#rsa-sha256\"/><ds:Reference URI=\"#d1\"><ds:Transforms>"
-                + "<ds:Transform Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"><ec:InclusiveNamespaces xmlns:ec=\"http://www.w3.org/2001/10/xml-exc-c14n#\" PrefixList=\"m\"/></ds:Transform></ds:Transforms>"
-                + "<ds:DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\"/><ds:DigestValue/></ds:Reference></ds:SignedInfo><ds:SignatureValue/>"
-                + "<ds:KeyInfo><ds:X509Data><ds:X509Certificate/></ds:X509Data></ds:KeyInfo></ds:Signature></invoice>");
-            string output;
-            Assert.True(TestPki.Tool("xmlsec1", "--sign --privkey-pem good.key,good.crt --id-attr:Id data --output \"" + signedPath + "\" \"" + template + "\"", out output) == 0, output);
-            XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
-            doc.Load(signedPath);
+            XmlDocument doc = SignWithXmlsec("<data Id=\"d1\"><kind>m:order</kind></data>", "#d1",
+                "<ds:Transform Algorithm=\"http://www.w3.org/2001/10/xml-exc-c14n#\"><ec:InclusiveNamespaces xmlns:ec=\"http://www.w3.org/2001/10/xml-exc-c14n#\" PrefixList=\"m\"/></ds:Transform>",
+                "--id-attr:Id data ");
             if (tampered)
                 doc.DocumentElement.SetAttribute("xmlns:m", "urn:changed");
 
-            XAdESFile file = new XAdESFile(doc, new firmaContenedor(new FileData2(context), firmaContenedor.Tipo.XADES));
-            Assert.Equal(!tampered, file.signatures[0].signer.getMatch().matchData);
+            Assert.Equal(!tampered, ReadXml(doc)[0].signer.getMatch().matchData);
         }
 
         [Theory]

@@ -68,8 +68,9 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
             {
                 string p = prefix == "#default" ? "" : prefix;
                 string name = p.Length == 0 ? "xmlns" : "xmlns:" + p;
-                if (top.GetNamespaceOfPrefix(p).Length > 0 && !element.HasAttribute(name))
-                    element.SetAttribute(name, top.GetNamespaceOfPrefix(p));
+                string ns = top.GetNamespaceOfPrefix(p);
+                if (ns.Length > 0 && !element.HasAttribute(name))
+                    element.SetAttribute(name, ns);
             }
             return copy;
         }

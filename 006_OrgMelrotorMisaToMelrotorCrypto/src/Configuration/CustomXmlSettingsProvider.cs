@@ -13,8 +13,9 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
     /// <summary>
     /// Keeps a settings class in one XML file of its own, set per settings object with
     /// SetConfigutarionPath. Each setting is an element; objects of [CustomSerializable] classes
-    /// are written field by field (private ones too, base classes included), lists item by item. A value whose class differs from the declared one carries its
-    /// type name, looked up in the assemblies given with SetConfigutarionAssemblies.
+    /// are written field by field (private ones too, base classes included), lists item by item.
+    /// A value whose class differs from the declared one carries its type name, looked up in the
+    /// assemblies given with SetConfigutarionAssemblies.
     /// </summary>
     public class CustomXmlSettingsProvider : SettingsProvider
     {
