@@ -45,11 +45,16 @@ namespace Org.Melrotor.MisaTo.Firma
         MyButton mbutTs;
 
         /// <summary>
-        /// The host control must be a Form, or the cast throws.
+        /// The host control must be a Form, or the cast throws. The resource manager is created
+        /// only once and then kept for every later instance.
         /// </summary>
         public override void initializePlugin(Control reference)
         {
             this.reference = (Form)reference;
+            if (Principal.resmgr == null)
+            {
+                Principal.resmgr = new ResourceManager("Org.Melrotor.MisaTo.Firma.Resources.info", Assembly.GetExecutingAssembly());
+            }
         }
 
         public override Control getMainForm(Form f)
@@ -218,6 +223,9 @@ namespace Org.Melrotor.MisaTo.Firma
                     // Images from disk can only replace the built-in ones once mainPath is known.
                     // Calls that come before getButton do nothing.
                     tryLoadButton();
+                    return;
+                case "setGlobalConfigPath":
+                    Principal.globalConfigPath = (string)value;
                     return;
             }
         }

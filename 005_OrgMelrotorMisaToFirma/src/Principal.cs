@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Reflection;
+using System.Resources;
 using Org.Melrotor.MisaTo.API_Firma;
 using Org.Melrotor.MisaTo.MelrotorCrypto;
 using Org.Melrotor.MisaTo.MelrotorCrypto.Configuration;
@@ -34,10 +35,12 @@ namespace Org.Melrotor.MisaTo.Firma
             }
         }
 
+        public static ResourceManager resmgr;
         public static PKCS11Control pkcs11Control;
         public static GlobalCertStores globalCertStores;
         public static string xsVersion;
         public static string mainPath;
+        public static string globalConfigPath;
         /// <summary>The chosen certificate, null until one is chosen.</summary>
         public static ManageCert manageCert;
         private static SignConfig sc;

@@ -16,7 +16,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto
         protected OptionsDialog(string title)
         {
             Text = Lang.getString(title);
-            ClientSize = new Size(700, 640);
+            ClientSize = new Size(800, 640);
             StartPosition = FormStartPosition.CenterParent;
             body.Dock = DockStyle.Fill;
             body.FlowDirection = FlowDirection.TopDown;
