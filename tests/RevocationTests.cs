@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using iTextSharp.text.pdf;
@@ -142,6 +143,36 @@ namespace Org.Melrotor.MisaTo.Tests
             string output;
             TestPki.Tool("pdfsig", "\"" + signed + "\"", out output);
             Assert.Contains("Signature is Valid", output);
+
+            // Signed again: its ESIC extension and DSS are kept and extended.
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(signed)));
+            reader = new PdfReader(Path.Combine(work, "doc_signed_signed.pdf"));
+            Assert.Equal(2, reader.Catalog.GetAsDict(new PdfName("DSS")).GetAsDict(new PdfName("VRI")).Keys.Count);
+            Assert.Equal(5, reader.Catalog.GetAsDict(new PdfName("Extensions")).GetAsDict(new PdfName("ESIC")).GetAsNumber(new PdfName("ExtensionLevel")).IntValue);
+
+            // A DSS with no VRI, CRLs or OCSPs gets them.
+            string bare = Path.Combine(work, "bare.pdf");
+            PdfReader plain = new PdfReader(pdf);
+            PdfStamper stamper = new PdfStamper(plain, new FileStream(bare, FileMode.Create));
+            plain.Catalog.Put(new PdfName("DSS"), new PdfDictionary());
+            stamper.Close();
+            Assert.Equal(ResultDetailed.Result.OK, (ResultDetailed.Result)new PDFSignatureEngine().DoSignatureToFile(sc, new DataToSign(bare)));
+            Assert.True(new PdfReader(Path.Combine(work, "bare_signed.pdf")).Catalog.GetAsDict(new PdfName("DSS")).GetAsArray(new PdfName("OCSPs")).Size > 0);
+
+            // The stream the DSS is appended through drops what is already in the file and
+            // writes the rest after it.
+            MemoryStream file = new MemoryStream();
+            file.Write(Encoding.ASCII.GetBytes("0123456789"), 0, 10);
+            OverwriteStream over = new OverwriteStream(file);
+            over.Write(Encoding.ASCII.GetBytes("01234567"), 0, 8);
+            over.Write(Encoding.ASCII.GetBytes("89AB"), 0, 4);
+            over.Write(Encoding.ASCII.GetBytes("CD"), 0, 2);
+            Assert.Equal("0123456789ABCD", Encoding.ASCII.GetString(file.ToArray()));
+            Assert.Equal(14, over.Position);
+            Assert.Equal(14, over.Length);
+            Assert.Equal(12, over.Seek(-2, SeekOrigin.Current));
+            over.Write(Encoding.ASCII.GetBytes("EF"), 0, 2);
+            Assert.Equal("0123456789ABEF", Encoding.ASCII.GetString(file.ToArray()));
         }
     }
 

@@ -52,9 +52,7 @@ namespace Org.Melrotor.MisaTo.API_Firma
         {
             get
             {
-                // The getter resets the logical position to 0 and returns 0, so reading Position
-                // always yields 0 and discards the current position.
-                return internalPosition=0;
+                return internalPosition;
             }
             set
             {
@@ -87,7 +85,13 @@ namespace Org.Melrotor.MisaTo.API_Firma
 
         public override long Seek(long offset, System.IO.SeekOrigin origin)
         {
-            throw new System.NotSupportedException();
+            switch (origin)
+            {
+                case System.IO.SeekOrigin.Current: offset += internalPosition; break;
+                case System.IO.SeekOrigin.End: offset += internalLen; break;
+            }
+            Position = offset;
+            return internalPosition;
         }
 
         /// <summary>
@@ -110,20 +114,22 @@ namespace Org.Melrotor.MisaTo.API_Firma
 
         void EnsurePosition()
         {
-            // Seeks the wrapped stream to the logical position; this needs a seekable stream, even
-            // though CanSeek may report false.
-            if(originalStream.Position != internalPosition)
+            // Seeks the wrapped stream to where the logical position writes, never inside the
+            // preserved bytes; this needs a seekable stream, even though CanSeek may report false.
+            SetRealPosition(internalPosition);
+            if(originalStream.Position != realPosition)
             {
-                originalStream.Seek(internalPosition, System.IO.SeekOrigin.Begin);
+                originalStream.Seek(realPosition, System.IO.SeekOrigin.Begin);
             }
         }
 
         public override void Write(byte[] buffer, int offset, int count)
         {
             EnsurePosition();
+            internalLen = Math.Max(internalLen, internalPosition + count);
             byte[] buffer2 = buffer;
             // Example: with originalSize 100, position 90 and count 20, the first 10 bytes are
-            // dropped and bytes 10..19 of the caller's range are written.
+            // dropped and bytes 10..19 of the caller's range are written at 100.
             if(internalPosition < originalSize)
             {
                 if(internalPosition+count > originalSize)
@@ -135,6 +141,7 @@ namespace Org.Melrotor.MisaTo.API_Firma
                     Array.Copy(buffer, count2+offset, buffer2, 0, buffer2.Length);
                     count = count - count2;
                     offset = 0;
+                    internalPosition += count2;
                 }
                 else
                 {
@@ -194,8 +201,7 @@ namespace Org.Melrotor.MisaTo.API_Firma
         }
 
         /// <summary>
-        /// Re-adding a name closes its current stream first; the dictionary Add still throws
-        /// because the key remains.
+        /// Re-adding a name closes its current stream first, then the new entry replaces it.
         /// </summary>
         public void Add(string name, string filename)
         {
@@ -203,24 +209,22 @@ namespace Org.Melrotor.MisaTo.API_Firma
             {
                 ForceClose(name);
             }
-            iStreams.Add(name, new InternalStream(filename));
+            iStreams[name] = new InternalStream(filename);
         }
 
         public void Add(string name, System.IO.Stream toWriteIn)
         {
-            // An existing name is only closed and the new stream is ignored; toWriteIn is not
-            // registered.
+            // An existing name is closed first and toWriteIn replaces it.
             if (iStreams.ContainsKey(name))
             {
                 ForceClose(name);
-                return;
             }
 
             InternalStream intStream = new InternalStream();
             intStream.stream = toWriteIn;
             // Streams that cannot write are recorded as read-only.
             intStream.mode = (toWriteIn.CanWrite ? System.IO.FileAccess.Write : System.IO.FileAccess.Read);
-            iStreams.Add(name, intStream);
+            iStreams[name] = intStream;
         }
 
         void ForceClose(string name)

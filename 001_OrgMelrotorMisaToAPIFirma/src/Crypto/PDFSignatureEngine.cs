@@ -498,6 +498,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 {
                     sign.change_status(data.FileName, status.ERROR,
                         Lang.getString("Signature buffer not big enough."));
+                    data.outStreams.EraseAllOpen();
                     return new ResultDetailed(ResultDetailed.Result.FAIL,
                         Lang.getString("Signature buffer not big enough."));
                 }
@@ -764,25 +765,26 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
 
             PdfDictionary catalog = stp.Reader.Catalog;
             PdfDictionary extensions = catalog.GetAsDict(new PdfName("Extensions"));
+            PdfDictionary esic = extensions == null ? null : extensions.GetAsDict(new PdfName("ESIC"));
             bool hasExtensions = true;
 
-            if (extensions != null)
+            if (esic != null)
             {
-                // The ESIC extension is only declared when no extension with a base version above
-                // 1.7, or level 5 or higher, is already present.
-                if (new PdfName("1.7").CompareTo(extensions.GetAsName(new PdfName("BaseVersion"))) < 0)
+                // The ESIC extension is only declared when no ESIC extension with a base version
+                // above 1.7, or level 5 or higher, is already present.
+                if (new PdfName("1.7").CompareTo(esic.GetAsName(new PdfName("BaseVersion"))) < 0)
                 {
                     hasExtensions = false;
                 }
                 else
                 {
-                    if (5 - extensions.GetAsNumber(new PdfName("ExtensionLevel")).IntValue <= 0)
+                    if (5 - esic.GetAsNumber(new PdfName("ExtensionLevel")).IntValue <= 0)
                     {
                         hasExtensions = false;
                     }
                 }
             }
-            else
+            else if (extensions == null)
             {
                 extensions = new PdfDictionary();
             }
@@ -825,6 +827,18 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             if (certs == null)
             {
                 certs = new PdfArray();
+            }
+            if (vrim == null)
+            {
+                vrim = new PdfDictionary();
+            }
+            if (crls == null)
+            {
+                crls = new PdfArray();
+            }
+            if (ocsps == null)
+            {
+                ocsps = new PdfArray();
             }
 
             PdfArray cs = new PdfArray();
