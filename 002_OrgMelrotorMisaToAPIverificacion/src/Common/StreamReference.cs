@@ -115,7 +115,8 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
 
             Stream ins=null;
             try { ins = new FileStream(fName, FileMode.Open, FileAccess.Read); }
-            catch { ins = new MemoryStream(0); }
+            // A file that cannot be read gets no digests, so it matches no signer.
+            catch { return; }
 
             int n;
             int longt = 0;
@@ -156,7 +157,9 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
             // matches.
             foreach (string filePath in files)
             {
-                DigestsGroup<DigestAlgorithm> dig = hashes4File[filePath];
+                DigestsGroup<DigestAlgorithm> dig;
+                if (!hashes4File.TryGetValue(filePath, out dig))
+                    continue;
                 foreach (FileDigestReference fdr in lfdr)
                 {
                     foreach (FileDigestReference.DigestReference dr in fdr.listDigest)
