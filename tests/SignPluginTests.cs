@@ -172,6 +172,29 @@ namespace Org.Melrotor.MisaTo.Tests
             string[] log = File.ReadAllLines(Path.Combine(work, "sign.csv"));
             Assert.Equal(3, log.Length);
             Assert.Contains(log, l => l.Contains(";sign;" + txt + ";") && l.Contains(";OK;"));
+
+            // The wait window shown again while it is up still hides and closes.
+            CertWait wait = new CertWait("Checking revocation", null);
+            wait.WaitForEnable = 10;
+            wait.WaitForDisable = 200;
+            wait.Show();
+            DateTime until = DateTime.Now.AddSeconds(5);
+            while (!((Form)wait).Visible && DateTime.Now < until)
+                Application.DoEvents();
+            wait.Show();
+            wait.Hide();
+            until = DateTime.Now.AddSeconds(2);
+            while (((Form)wait).Visible && DateTime.Now < until)
+                Application.DoEvents();
+            Assert.False(((Form)wait).Visible);
+
+            // What the background work throws reaches the end of the work.
+            object ended = null;
+            new TratamientoBack(delegate(object files) { throw new IOException("disk"); }, delegate(object result) { ended = result; }, null).Start();
+            until = DateTime.Now.AddSeconds(5);
+            while (ended == null && DateTime.Now < until)
+                Application.DoEvents();
+            Assert.IsType<IOException>(ended);
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace Org.Melrotor.MisaTo.Firma
 				this.time_for_disable.Enabled = false;
 				this.time_for_disable = null;
 			}
+			this.disable_later = false;
 		}
 
 		private void cancel_enable()
@@ -133,7 +134,7 @@ namespace Org.Melrotor.MisaTo.Firma
 		/// </summary>
 		public new void Close()
 		{
-			this.fake_visible = true;
+			this.fake_visible = false;
 			this.for_close = true;
 			this.make_disable();
 			WinCalls.NativeMessage nativeMessage;

@@ -2,7 +2,8 @@ using System.ComponentModel;
 namespace Org.Melrotor.MisaTo.Firma
 {
 	/// <summary>
-	/// Runs Inicio(Param) on a BackgroundWorker thread, then passes its return value to Retorna.
+	/// Runs Inicio(Param) on a BackgroundWorker thread, then passes its return value, or what it
+	/// threw, to Retorna.
 	/// Completion and progress are raised through the synchronization context of the thread that
 	/// called Start, usually the UI thread.
 	/// </summary>
@@ -32,9 +33,8 @@ namespace Org.Melrotor.MisaTo.Firma
 
 		private void BackgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// e.Error is not inspected. If Inicio threw, Result keeps its previous value, null on
-			// the first run.
-			this.Retorna(this.Result);
+			// If Inicio threw, Retorna gets the exception instead of a result.
+			this.Retorna(e.Error != null ? e.Error : this.Result);
 		}
 
 		private void BackgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
