@@ -603,11 +603,14 @@ namespace Org.Melrotor.MisaTo.ACenter
                 {
                     foreach (string name in j.GetSubKeyNames())
                     {
-                        string path = (string)j.OpenSubKey(name).GetValue("Path", null);
+                        RegistryKey sub = j.OpenSubKey(name);
+                        string path = (string)sub.GetValue("Path", null);
+                        sub.Close();
 
                         if (!Utils.isEmpty(path))
                             a.Add(path);
                     }
+                    j.Close();
                 }
             }
             catch {}
