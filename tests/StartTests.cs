@@ -36,7 +36,7 @@ namespace Org.Melrotor.MisaTo.Tests
         public void GlobalOptionsAreSavedInGlobalXml()
         {
             string xml = Path.Combine(new ProgramRun().Home, "global.xml");
-            CustomXmlSettingsProvider.SetConfigutarionPath(ACenter.Program.settings, xml);
+            CustomXmlSettingsProvider.SetConfigurationPath(ACenter.Program.settings, xml);
             ACenter.Program.settings.gconfig = new MelrotorCrypto.Configuration.Options.GlobalConfig(true);
             ACenter.GlobalOptions dialog = new ACenter.GlobalOptions();
             SignPluginTests.Named<System.Windows.Forms.CheckBox>(dialog, "Enable log dump into configured file").Checked = true;

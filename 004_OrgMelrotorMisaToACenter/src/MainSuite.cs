@@ -252,7 +252,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         /// Asks the update address in the background; a newer version is told to the user, who
         /// can open its address.
         /// </summary>
-        public void trySlientUpdate()
+        public void trySilentUpdate()
         {
             string address = Program.settings.gconfig.updateURL;
             if (Utils.isEmpty(address))

@@ -52,7 +52,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         public static Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.CustomPath GlobalConfigPath;
         private static GlobalCertStores globalStores = new GlobalCertStores();
         /// <summary>
-        /// Values read from a version-1 user.config by tryMigrageV1. A non-empty map makes Main
+        /// Values read from a version-1 user.config by tryMigrateV1. A non-empty map makes Main
         /// pass them to the "sign" plugin's migrateV1 and copy uniqueID.
         /// </summary>
         private static Dictionary<string, object> oldValues = new Dictionary<string, object>();
@@ -139,7 +139,7 @@ namespace Org.Melrotor.MisaTo.ACenter
                             if (Utils.isEmpty(oldRunVersion))
                             {
                                 Properties.Settings.Default.RunVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                                tryMigrageV1();
+                                tryMigrateV1();
                             }
                             else
                             {
@@ -412,7 +412,7 @@ namespace Org.Melrotor.MisaTo.ACenter
                 suite.activePortableMode();
             }
             else if (settings.gconfig.enabledUpdates )
-                suite.trySlientUpdate();
+                suite.trySilentUpdate();
 
             suite.startDefaultPlugin();
             System.Windows.Forms.Application.Run(suite);
@@ -436,8 +436,8 @@ namespace Org.Melrotor.MisaTo.ACenter
             if (needDefaults)
                 return false;
 
-            CustomXmlSettingsProvider.SetConfigutarionAssemblies(settings,new List<Assembly>(){Assembly.GetExecutingAssembly()});
-            CustomXmlSettingsProvider.SetConfigutarionPath(settings, GlobalConfigPath);
+            CustomXmlSettingsProvider.SetConfigurationAssemblies(settings,new List<Assembly>(){Assembly.GetExecutingAssembly()});
+            CustomXmlSettingsProvider.SetConfigurationPath(settings, GlobalConfigPath);
                         
             bool needsave=false;
             
@@ -465,8 +465,8 @@ namespace Org.Melrotor.MisaTo.ACenter
         {
             // The folder must exist before the provider writes global.xml.
             CustomPath.EnsurePath(GlobalConfigPath);
-            CustomXmlSettingsProvider.SetConfigutarionAssemblies(settings,new List<Assembly>(){Assembly.GetExecutingAssembly()});
-            CustomXmlSettingsProvider.SetConfigutarionPath(settings, GlobalConfigPath);
+            CustomXmlSettingsProvider.SetConfigurationAssemblies(settings,new List<Assembly>(){Assembly.GetExecutingAssembly()});
+            CustomXmlSettingsProvider.SetConfigurationPath(settings, GlobalConfigPath);
             settings.gconfig = new GlobalConfig(true);
             MigrateConfig.migrate(settings.gconfig);
             settings.Save();
@@ -624,7 +624,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         /// properties of the old settings type go to oldValues, typed by the current value of that
         /// property. Matching properties of the current settings are set directly.
         /// </summary>
-        private static void tryMigrageV1()
+        private static void tryMigrateV1()
         {
             System.Type type1 = global::MisaTo.Properties.Settings.Default.GetType();
             Dictionary<string, System.Reflection.PropertyInfo> vars1 = new Dictionary<string, System.Reflection.PropertyInfo>();
@@ -768,7 +768,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         
         /// <summary>
         /// Returns "" rather than null when the file is absent. That passes the null check in
-        /// tryMigrageV1 and is left to the configuration API.
+        /// tryMigrateV1 and is left to the configuration API.
         /// </summary>
         private static string GetExeConfigFile()
         {

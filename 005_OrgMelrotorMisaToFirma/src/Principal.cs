@@ -86,8 +86,8 @@ namespace Org.Melrotor.MisaTo.Firma
                 return;
             string path = Path.Combine(configFolder, "firma.xml");
             settings = new FirmaSettings();
-            CustomXmlSettingsProvider.SetConfigutarionAssemblies(settings, new List<Assembly>() { typeof(Principal).Assembly, typeof(SignConfig).Assembly });
-            CustomXmlSettingsProvider.SetConfigutarionPath(settings, path);
+            CustomXmlSettingsProvider.SetConfigurationAssemblies(settings, new List<Assembly>() { typeof(Principal).Assembly, typeof(SignConfig).Assembly });
+            CustomXmlSettingsProvider.SetConfigurationPath(settings, path);
             if (!File.Exists(path) || settings.signConfig == null || settings.firmaConfiguration == null)
             {
                 sc = new SignConfig(true);

@@ -3,7 +3,7 @@ using System.Configuration;
 namespace MisaTo.Properties
 {
     /// <summary>
-    /// The settings type of version 1, whose user.config Program.tryMigrageV1 reads. Only the
+    /// The settings type of version 1, whose user.config Program.tryMigrateV1 reads. Only the
     /// names and the types of its values matter: the program's and the sign plugin's that are
     /// carried over.
     /// </summary>

@@ -12,10 +12,10 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
 {
     /// <summary>
     /// Keeps a settings class in one XML file of its own, set per settings object with
-    /// SetConfigutarionPath. Each setting is an element; objects of [CustomSerializable] classes
+    /// SetConfigurationPath. Each setting is an element; objects of [CustomSerializable] classes
     /// are written field by field (private ones too, base classes included), lists item by item.
     /// A value whose class differs from the declared one carries its type name, looked up in the
-    /// assemblies given with SetConfigutarionAssemblies.
+    /// assemblies given with SetConfigurationAssemblies.
     /// </summary>
     public class CustomXmlSettingsProvider : SettingsProvider
     {
@@ -35,7 +35,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
             base.Initialize(Utils.isEmpty(name) ? "CustomXmlSettingsProvider" : name, config);
         }
 
-        public static void SetConfigutarionAssemblies(SettingsBase settings, List<Assembly> assemblies)
+        public static void SetConfigurationAssemblies(SettingsBase settings, List<Assembly> assemblies)
         {
             settings.Context[AssembliesKey] = assemblies;
         }
@@ -44,7 +44,7 @@ namespace Org.Melrotor.MisaTo.MelrotorCrypto.Configuration
         /// Points the settings at the file and drops the values read before, so the next read
         /// comes from that file.
         /// </summary>
-        public static void SetConfigutarionPath(SettingsBase settings, string path)
+        public static void SetConfigurationPath(SettingsBase settings, string path)
         {
             settings.Context[PathKey] = path;
             ApplicationSettingsBase appSettings = settings as ApplicationSettingsBase;
