@@ -110,10 +110,10 @@ namespace Org.Melrotor.MisaTo.Firma
 
             for (int i = 0; i < files.Count; i++)
             {
-                FileData index = (FileData)files[i];
-                if (!result.Contains(index.IO.inputFolder))
+                FileData file = (FileData)files[i];
+                if (!result.Contains(file.IO.inputFolder))
                 {
-                    result.Add(index.IO.inputFolder);
+                    result.Add(file.IO.inputFolder);
                 }
             }
 
@@ -127,8 +127,8 @@ namespace Org.Melrotor.MisaTo.Firma
         {
             for (int i = 0; i < files.Count; i++)
             {
-                FileData index = (FileData)files[i];
-                if (index.IO.fileIn.Equals(path))
+                FileData file = (FileData)files[i];
+                if (file.IO.fileIn.Equals(path))
                 {
                     return true;
                 }
@@ -144,8 +144,8 @@ namespace Org.Melrotor.MisaTo.Firma
         {
             for (int i = 0; i < files.Count; i++)
             {
-                FileData index = (FileData)files[i];
-                if (index.IO.name.Equals(name))
+                FileData file = (FileData)files[i];
+                if (file.IO.name.Equals(name))
                 {
                     return i;
                 }

@@ -74,7 +74,7 @@ namespace Org.Melrotor.MisaTo.Firma
 			fc.timeCache = @default.timeCacheR;
 			sc.certConfig.cancelIfBadPurpose = @default.useOnlyDSPurpose;
 			sc.timeStampConfig.useTS = @default.useTimeStamp;
-			TSAServerData displayPattern = null;
+			TSAServerData elegido = null;
 			List<TSAServerData> list = new List<TSAServerData>();
 			// Only user-defined servers are carried over. If several are flagged ElElegido, the
 			// last one wins. Any exception ends the loop silently and keeps the servers collected
@@ -91,7 +91,7 @@ namespace Org.Melrotor.MisaTo.Firma
 						list.Add(tsaserverData);
 						if (migrado.ElElegido)
 						{
-							displayPattern = tsaserverData;
+							elegido = tsaserverData;
 						}
 					}
 				}
@@ -102,9 +102,9 @@ namespace Org.Melrotor.MisaTo.Firma
 			// Replaces whatever group fc already had, including the built-in defaults from
 			// SetDefaultValues.
 			fc.TSAServers = new TSAServerData.GrupoServidores(list);
-			if (displayPattern != null)
+			if (elegido != null)
 			{
-				fc.TSAServers.setStablishedTSA(displayPattern);
+				fc.TSAServers.setStablishedTSA(elegido);
 			}
 		}
 	}

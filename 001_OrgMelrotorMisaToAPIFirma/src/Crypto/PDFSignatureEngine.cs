@@ -900,15 +900,15 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
         }
 
         /// <summary>
-        /// Expects at least one value; an empty call throws on obj[0].
+        /// Expects at least one value; an empty call throws on values[0].
         /// </summary>
-        private int Max(params int[] obj)
+        private int Max(params int[] values)
         {
             int i;
-            int max = obj[0];
-            for (i = 1; i < obj.Length; i++)
+            int max = values[0];
+            for (i = 1; i < values.Length; i++)
             {
-                max = Math.Max(obj[i], max);
+                max = Math.Max(values[i], max);
             }
             return max;
         }

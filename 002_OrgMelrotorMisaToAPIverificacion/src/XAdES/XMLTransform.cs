@@ -28,20 +28,20 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
             if (attrAlg == null) return null;
             String argAlgorithm = attrAlg.InnerText;
             if (!algAsoc.ContainsKey(argAlgorithm)) return null;
-            String actualTransform = algAsoc[attrAlg.InnerText];
+            String transformName = algAsoc[attrAlg.InnerText];
 
-            XMLTransform expectedTransform = null;
-            switch (actualTransform)
+            XMLTransform transform = null;
+            switch (transformName)
             {
                 case "XMLXPathTransform":
-                    expectedTransform = new XMLXPathTransform();
+                    transform = new XMLXPathTransform();
                     break;
                 case "XMLEnvelopedTransform":
                     // Enveloped-signature is written as an XPath filter. A node is kept when
                     // adding the Signature that holds this transform (here()) raises its count of
                     // enclosing Signature elements, that is, when the node lies outside that
                     // Signature.
-                    expectedTransform = new XMLXPathTransform("count(ancestor-or-self::" +
+                    transform = new XMLXPathTransform("count(ancestor-or-self::" +
                         reference.reference.myPrefix + "Signature | here()/ancestor::" + reference.reference.myPrefix +
                         "Signature[1]) > count(ancestor-or-self::" + reference.reference.myPrefix + "Signature)");
                     break;
@@ -49,26 +49,26 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
                 case "XMLCanonExc":
                 case "XMLCanonComm":
                 case "XMLCanonExcComm":
-                    expectedTransform = new XMLCanonTransform();
+                    transform = new XMLCanonTransform();
                     // All four canonicalisation variants share one class; the URI kept here
                     // decides comments and exclusive mode.
-                    expectedTransform.canonTransform = argAlgorithm;
+                    transform.canonTransform = argAlgorithm;
                     break;
                 case "XMLbase64Transform":
-                    expectedTransform = new XMLBase64Transform();
+                    transform = new XMLBase64Transform();
                     break;
             }
 
-            if (expectedTransform == null) return null;
+            if (transform == null) return null;
 
             // Prefix and namespace manager are taken from the owning signature so XPath
             // expressions resolve against its namespace bindings.
-            expectedTransform.prefix = reference.reference.myPrefix;
-            expectedTransform.nsMgr = reference.reference.nsMgr;
+            transform.prefix = reference.reference.myPrefix;
+            transform.nsMgr = reference.reference.nsMgr;
 
-            if (!expectedTransform.Initialize(node, reference)) return null;
+            if (!transform.Initialize(node, reference)) return null;
 
-            return expectedTransform;
+            return transform;
         }
 
         protected virtual Boolean Initialize(XmlNode node, XMLReference reference)
