@@ -112,24 +112,24 @@ namespace Org.Melrotor.MisaTo.Tests
             ListaTSA lista = new ListaTSA(Principal.firmaConfiguration.TSAServers);
             lista.Show();
             ListBox list = (ListBox)Find(lista, "lb_listaServer");
-            ClickWithEditor(lista, "button2", "Mine", "http://127.0.0.1:1/tsa");
+            ClickWithEditor(lista, "btnAdd", "Mine", "http://127.0.0.1:1/tsa");
             Assert.Equal("http://127.0.0.1:1/tsa", lista.getConfiguredList()["Mine"].URL);
 
             list.SelectedItem = "Mine";
-            Assert.True(Find(lista, "button1").Enabled);
-            ClickWithEditor(lista, "button1", "Mine2", "https://127.0.0.1:2/");
+            Assert.True(Find(lista, "btnEdit").Enabled);
+            ClickWithEditor(lista, "btnEdit", "Mine2", "https://127.0.0.1:2/");
             Assert.False(lista.getConfiguredList().ContainsKey("Mine"));
             Assert.False(lista.getConfiguredList()["Mine2"].DeSistema);
 
             string builtIn = SystemTSA.getDefaultTSAName();
             list.SelectedItem = builtIn;
-            Assert.False(Find(lista, "button1").Enabled);
-            Assert.False(Find(lista, "button3").Enabled);
-            Click((Button)Find(lista, "button3"));
+            Assert.False(Find(lista, "btnEdit").Enabled);
+            Assert.False(Find(lista, "btnRemove").Enabled);
+            Click((Button)Find(lista, "btnRemove"));
             Assert.True(lista.getConfiguredList().ContainsKey(builtIn));
 
             list.SelectedItem = "Mine2";
-            Click((Button)Find(lista, "button3"));
+            Click((Button)Find(lista, "btnRemove"));
             Assert.False(lista.getConfiguredList().ContainsKey("Mine2"));
             lista.Close();
         }

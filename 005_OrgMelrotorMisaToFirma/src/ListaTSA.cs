@@ -108,18 +108,18 @@ namespace Org.Melrotor.MisaTo.Firma
 		/// </summary>
 		private void SetupButtons(TSAServerData tsa)
 		{
-			this.button2.Enabled = true;
+			this.btnAdd.Enabled = true;
 			if (tsa.DeSistema)
 			{
-				this.button1.Enabled = false;
-				this.button3.Enabled = false;
+				this.btnEdit.Enabled = false;
+				this.btnRemove.Enabled = false;
 				return;
 			}
-			this.button1.Enabled = true;
-			this.button3.Enabled = true;
+			this.btnEdit.Enabled = true;
+			this.btnRemove.Enabled = true;
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		private void btnEdit_Click(object sender, EventArgs e)
 		{
 			TSAServerData tsaserverData = this.ServidoresByName[(string)this.lb_listaServer.Items[this.lb_listaServer.SelectedIndex]];
 			string nombre = tsaserverData.Nombre;
@@ -165,7 +165,7 @@ namespace Org.Melrotor.MisaTo.Firma
 			}
 		}
 
-		private void button2_Click(object sender, EventArgs e)
+		private void btnAdd_Click(object sender, EventArgs e)
 		{
 			List<string> list = new List<string>();
 			foreach (string item in this.ServidoresByName.Keys)
@@ -191,7 +191,7 @@ namespace Org.Melrotor.MisaTo.Firma
 			}
 		}
 
-		private void button3_Click(object sender, EventArgs e)
+		private void btnRemove_Click(object sender, EventArgs e)
 		{
 			if (this.lb_listaServer.SelectedIndex < 0)
 			{
@@ -215,13 +215,13 @@ namespace Org.Melrotor.MisaTo.Firma
 			return this.ServidoresByName;
 		}
 
-		private void button5_Click(object sender, EventArgs e)
+		private void btnAccept_Click(object sender, EventArgs e)
 		{
 			base.DialogResult = DialogResult.OK;
 			base.Close();
 		}
 
-		private void button4_Click(object sender, EventArgs e)
+		private void btnCancel_Click(object sender, EventArgs e)
 		{
 			base.DialogResult = DialogResult.Cancel;
 			base.Close();
