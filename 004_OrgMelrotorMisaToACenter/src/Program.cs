@@ -539,7 +539,7 @@ namespace Org.Melrotor.MisaTo.ACenter
             // de momento pueblo el global store vacío desde el directorio donde esta la app
             // pero más adelante podrá cargarlo desde otro directorio o enlazarlo con una segunda
             // aplicación de actualizacion de stores...
-            ((object)Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.CustomPath.FromCustomString("RE:.")).ToString();
+            Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.CustomPath.FromCustomString("RE:.").ToString();
             // sign and verify share the same GlobalCertStores instance.
             if (plugins.ContainsKey("sign"))
             {
@@ -556,7 +556,7 @@ namespace Org.Melrotor.MisaTo.ACenter
         public static void SetupGlobalInfo()
         {
             // "RE:." is resolved by CustomPath and then passed to the plugins as their main path.
-            String strMainPath = ((object)(Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.CustomPath.FromCustomString("RE:."))).ToString();
+            String strMainPath = Org.Melrotor.MisaTo.MelrotorCrypto.Configuration.CustomPath.FromCustomString("RE:.").ToString();
 
             if (plugins.ContainsKey("sign"))
             {

@@ -69,7 +69,7 @@ namespace Org.Melrotor.MisaTo.Firma
             MyButton b = new MyButton();
             // Only Spanish gets the Spanish image set. Every other culture falls back to the
             // English images.
-            if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToString().Equals("es"))
+            if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.Equals("es"))
             {
                 b.BackgroundImage = Properties.Resources.firmar3;
                 b.BackgroundImage2 = Properties.Resources.firmar2;
@@ -158,7 +158,7 @@ namespace Org.Melrotor.MisaTo.Firma
         {
             PluginBase.PluginConnect.ButtonInfo boton = new PluginBase.PluginConnect.ButtonInfo();
             MyButton b = new MyButton();
-            if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToString().Equals("es"))
+            if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.Equals("es"))
             {
                 b.BackgroundImage = Properties.Resources.sello3;
                 b.BackgroundImage2 = Properties.Resources.sello2;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using Org.Melrotor.MisaTo.MelrotorCrypto;
-using sysio = System.IO;
 using System.Windows.Forms;
 using Org.BouncyCastle.X509;
 using Org.BouncyCastle;
@@ -24,7 +23,6 @@ using System.Threading;
 using Org.BouncyCastle.Asn1.Esf;
 using Org.Melrotor.MisaTo.Firma.Properties;
 using Org.Melrotor.MisaTo.API_Firma;
-using sysio2 = System.IO;
 using Org.Melrotor.MisaTo.API_Firma.Crypto;
 
 namespace Org.Melrotor.MisaTo.Firma
@@ -55,7 +53,7 @@ namespace Org.Melrotor.MisaTo.Firma
             // saved value is returned lowercased as it stands.
             if (isEmpty(Settings.Default.selLanguage) || Settings.Default.selLanguage.ToLower().Equals("auto"))
             {
-                return Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToString();
+                return Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName;
             }
             else
             {
@@ -70,7 +68,7 @@ namespace Org.Melrotor.MisaTo.Firma
             {
                 // In auto mode a Spanish system keeps its current cultures untouched, and every
                 // other language falls back to English.
-                if (!Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToString().Equals("es"))
+                if (!Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.Equals("es"))
                 {
 
                     //Si el sistema no está en español establecemos siempre en inglés

@@ -62,7 +62,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                     throw new IOException(Lang.getString("Problem on file access"));
                 }
 
-                os.Add("outfile", outfile); ;
+                os.Add("outfile", outfile);
                 iTextSharp.text.pdf.PdfReader reader = null;
                 iTextSharp.text.pdf.PdfStamper stp = null;
 
@@ -101,7 +101,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 // The same timestamp feeds the appearance, the signature dictionary date and the
                 // visible date text, so they always agree.
                 DateTime newsigndate = DateTime.Now;
-                stap.SignDate = (newsigndate);
+                stap.SignDate = newsigndate;
                 if (conf.showStampSign)
                 {
                     string name;
@@ -303,7 +303,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                         builder.Append('\n');
                         // Spanish culture uses day-first date order; any other culture gets
                         // year-first with the UTC offset.
-                        if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToString().Equals("es"))
+                        if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.Equals("es"))
                         {
                             builder.Append(Lang.getString("Date and Time") + ": ").Append(newsigndate.ToString("dd.MM.yyyy HH:mm:ss"));
                         }

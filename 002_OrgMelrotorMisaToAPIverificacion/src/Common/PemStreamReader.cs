@@ -22,7 +22,6 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
         byte[] bufferOut = new byte[MAX_BUFFER];
         int readed;
         int offsetIn;
-        bool True = true;
         int pendingOut;
         int offsetOut;
         long pem_max_line;
@@ -249,7 +248,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
                     if (endS.Match(lin).Success)
                     {
                         beforeEnd = false;
-                        endReached = true; ;
+                        endReached = true;
                     }
                     else
                     {
@@ -262,7 +261,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.Common
 
                 }
             }
-            while (True);
+            while (true);
 
             // A 0 return also marks the end as reported, so the next Read throws.
             if (ret == 0)
