@@ -44,7 +44,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
         /// </summary>
         public string myPrefix = "ds:";
         public XmlNamespaceManager nsMgr;
-        public DateTime? SigninTimeDateTime;
+        public DateTime? SigningTimeDateTime;
         public List<X509Certificate> certificates = new List<X509Certificate>();
         public XAdESSigner signer;
         internal List<XMLReference> references = new List<XMLReference>();
@@ -63,7 +63,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
                 certificates.Add(parser.ReadCertificate(Convert.FromBase64String(c.InnerText)));
             XmlNode time = node.SelectSingleNode(".//*[local-name()='SigningTime']");
             if (time != null)
-                SigninTimeDateTime = XmlConvert.ToDateTime(time.InnerText, XmlDateTimeSerializationMode.Local);
+                SigningTimeDateTime = XmlConvert.ToDateTime(time.InnerText, XmlDateTimeSerializationMode.Local);
 
             bool referencesOK = references.Count > 0;
             foreach (XMLReference r in references)

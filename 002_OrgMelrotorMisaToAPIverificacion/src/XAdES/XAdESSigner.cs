@@ -94,7 +94,7 @@ namespace Org.Melrotor.MisaTo.API_verificacion.XAdES
 
         public DateTime? getSigningTime()
         {
-            return reference.SigninTimeDateTime;
+            return reference.SigningTimeDateTime;
         }
 
         public SignMatch getMatch()
