@@ -16,46 +16,46 @@ namespace Org.Melrotor.MisaTo.Firma
 
 		private void InitializeComponent()
 		{
-			this.label1 = new Label();
-			this.pictureBox1 = new PictureBox();
-			((ISupportInitialize)this.pictureBox1).BeginInit();
+			this.lblMessage = new Label();
+			this.pictureBoxImage = new PictureBox();
+			((ISupportInitialize)this.pictureBoxImage).BeginInit();
 			base.SuspendLayout();
-			this.label1.AutoSize = true;
-			this.label1.BackColor = Color.White;
-			this.label1.Font = new Font("Microsoft Sans Serif", 11f, FontStyle.Regular, GraphicsUnit.Pixel, 0);
-			this.label1.Location = new Point(118, 9);
-			this.label1.Name = "label1";
-			this.label1.Size = new Size(0, 13);
-			this.label1.TabIndex = 0;
-			this.pictureBox1.Dock = DockStyle.Fill;
-			this.pictureBox1.Image = Properties.Resources.comprobandoelestadodelfiche;
-			this.pictureBox1.Location = new Point(0, 0);
-			this.pictureBox1.Name = "pictureBox1";
-			this.pictureBox1.Size = new Size(431, 73);
-			this.pictureBox1.TabIndex = 1;
-			this.pictureBox1.TabStop = false;
+			this.lblMessage.AutoSize = true;
+			this.lblMessage.BackColor = Color.White;
+			this.lblMessage.Font = new Font("Microsoft Sans Serif", 11f, FontStyle.Regular, GraphicsUnit.Pixel, 0);
+			this.lblMessage.Location = new Point(118, 9);
+			this.lblMessage.Name = "lblMessage";
+			this.lblMessage.Size = new Size(0, 13);
+			this.lblMessage.TabIndex = 0;
+			this.pictureBoxImage.Dock = DockStyle.Fill;
+			this.pictureBoxImage.Image = Properties.Resources.comprobandoelestadodelfiche;
+			this.pictureBoxImage.Location = new Point(0, 0);
+			this.pictureBoxImage.Name = "pictureBoxImage";
+			this.pictureBoxImage.Size = new Size(431, 73);
+			this.pictureBoxImage.TabIndex = 1;
+			this.pictureBoxImage.TabStop = false;
 			this.AutoScaleMode = AutoScaleMode.None;
 			this.BackColor = SystemColors.ControlLight;
 			this.BackgroundImageLayout = ImageLayout.Center;
 			base.ClientSize = new Size(431, 73);
 			base.ControlBox = false;
-			base.Controls.Add(this.label1);
-			base.Controls.Add(this.pictureBox1);
+			base.Controls.Add(this.lblMessage);
+			base.Controls.Add(this.pictureBoxImage);
 			this.DoubleBuffered = true;
 			base.FormBorderStyle = FormBorderStyle.None;
 			base.Name = "CertWait";
 			base.ShowIcon = false;
 			base.ShowInTaskbar = false;
 			base.StartPosition = FormStartPosition.CenterScreen;
-			((ISupportInitialize)this.pictureBox1).EndInit();
+			((ISupportInitialize)this.pictureBoxImage).EndInit();
 			base.ResumeLayout(false);
 			base.PerformLayout();
 		}
 
 		private IContainer components;
 
-		private Label label1;
+		private Label lblMessage;
 
-		private PictureBox pictureBox1;
+		private PictureBox pictureBoxImage;
 	}
 }

@@ -13,8 +13,8 @@ namespace Org.Melrotor.MisaTo.Firma
 		public CertWait(string str, Bitmap bmp)
 		{
 			this.InitializeComponent();
-			this.pictureBox1.Image = bmp;
-			this.label1.Text = str;
+			this.pictureBoxImage.Image = bmp;
+			this.lblMessage.Text = str;
 			Lang.changeFormLang(this);
 		}
 
