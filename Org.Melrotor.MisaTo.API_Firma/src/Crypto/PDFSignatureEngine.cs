@@ -751,14 +751,14 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             SignatureEngine.CheckChainFlags(sign, true, true);
 
             data.outStreams.Remove("outfile");
-            FileStream oustreamReadWrite = new FileStream(outfile, FileMode.Open, FileAccess.ReadWrite);
-            data.outStreams.Add("outfile", oustreamReadWrite);
+            FileStream outstreamReadWrite = new FileStream(outfile, FileMode.Open, FileAccess.ReadWrite);
+            data.outStreams.Add("outfile", outstreamReadWrite);
 
             // The reader reads the existing bytes while the stamper writes from the end, so both
             // streams share one read-write file positioned at its end.
-            oustreamReadWrite.Seek(oustreamReadWrite.Length, SeekOrigin.Begin);
-            Stream wNextSignatureStream = new OverwriteStream(oustreamReadWrite);
-            PdfReader r = new PdfReader(new OverreadStream(oustreamReadWrite), password == null ? null : Encoding.ASCII.GetBytes(password));
+            outstreamReadWrite.Seek(outstreamReadWrite.Length, SeekOrigin.Begin);
+            Stream wNextSignatureStream = new OverwriteStream(outstreamReadWrite);
+            PdfReader r = new PdfReader(new OverreadStream(outstreamReadWrite), password == null ? null : Encoding.ASCII.GetBytes(password));
             PdfStamper stp = new PdfStamper(r, wNextSignatureStream, '\0', true);
 
             PdfStamperImp s = (PdfStamperImp)stp.Writer;
@@ -766,7 +766,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             PdfDictionary catalog = stp.Reader.Catalog;
             PdfDictionary extensions = catalog.GetAsDict(new PdfName("Extensions"));
             PdfDictionary esic = extensions == null ? null : extensions.GetAsDict(new PdfName("ESIC"));
-            bool hasExtensions = true;
+            bool addExtension = true;
 
             if (esic != null)
             {
@@ -774,13 +774,13 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 // above 1.7, or level 5 or higher, is already present.
                 if (new PdfName("1.7").CompareTo(esic.GetAsName(new PdfName("BaseVersion"))) < 0)
                 {
-                    hasExtensions = false;
+                    addExtension = false;
                 }
                 else
                 {
                     if (5 - esic.GetAsNumber(new PdfName("ExtensionLevel")).IntValue <= 0)
                     {
-                        hasExtensions = false;
+                        addExtension = false;
                     }
                 }
             }
@@ -789,7 +789,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
                 extensions = new PdfDictionary();
             }
 
-            if (hasExtensions)
+            if (addExtension)
             {
                 PdfDictionary adobe = new PdfDictionary();
                 adobe.Put(new PdfName("BaseVersion"), new PdfName("1.7"));
@@ -848,8 +848,7 @@ namespace Org.Melrotor.MisaTo.API_Firma.Crypto
             PdfStream stream = null;
             foreach (CertificateInfo ci in sign.certConfig.mgr.GetChain())
             {
-                List<RevocationInfo> array = ci.GetAllList();
-                foreach (RevocationInfo rti in array)
+                foreach (RevocationInfo rti in ci.GetAllList())
                 {
                     // Any revocation entry in UNKNOWN state aborts LTV, since validation data
                     // would be incomplete.
